@@ -372,6 +372,17 @@ public class CircleOfSumo : Singleton<CircleOfSumo>
         }
     }
 
+    /// <summary>
+    /// Raised by the server's NetworkGameManager once a round has its winner.
+    /// </summary>
+    public static void CompleteRound(bool hasMatchEnded, int winnerTeamID, int[] scoresByTeamID)
+    {
+        if (RoundCompleted != null)
+        {
+            RoundCompleted(hasMatchEnded, winnerTeamID, scoresByTeamID);
+        }
+    }
+
     public void CancelStartedMatch(string reasonMessage)
     {
         if (gameState == GameState.Game && SumoNetworkManager.IsOnline && StartedMatchCancelled != null)

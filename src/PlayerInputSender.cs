@@ -218,7 +218,7 @@ public class PlayerInputSender : NetworkBehaviour
       }
       else
       {
-        CallCmdProcessNetworkInputs(Player.netId, inputs);
+        CmdProcessNetworkInputs(Player.netId, inputs);
       }
     }
   }
@@ -226,7 +226,7 @@ public class PlayerInputSender : NetworkBehaviour
   private IEnumerator<float> SendInputsToServerDelayed (PlayerInput[] inputs)
   {
     yield return Timing.WaitForSeconds(SimulatedInputLag);
-    CallCmdProcessNetworkInputs(Player.netId, inputs);
+    CmdProcessNetworkInputs(Player.netId, inputs);
   }
 
   /// <summary>

@@ -598,8 +598,8 @@ public class SumoNetworkManager : NATTraversal.NetworkManager
         {
           // Targeted at the new connection only, so the late joiner learns each earlier sender's
           // player and whether that player is alive.
-          inputSender.CallTargetSetTargetPlayer(conn, inputSender.Player.netId);
-          inputSender.Player.CallTargetSetPlayerAlive(conn, inputSender.Player.netId, inputSender.Player.IsAlive);
+          inputSender.TargetSetTargetPlayer(conn, inputSender.Player.netId);
+          inputSender.Player.TargetSetPlayerAlive(conn, inputSender.Player.netId, inputSender.Player.IsAlive);
         }
       }
 
@@ -607,7 +607,7 @@ public class SumoNetworkManager : NATTraversal.NetworkManager
       playerInputSender.DoSetTargetPlayer(targetPlayer.netId);
 
       // Notify other clients that they can start targeting this player.
-      playerInputSender.CallRpcSetTargetPlayer(targetPlayer.netId);
+      playerInputSender.RpcSetTargetPlayer(targetPlayer.netId);
 
       // Finally, set the player as alive.
       targetPlayer.IsAlive = true;

@@ -9,7 +9,7 @@ using TMPro;
 /// </summary>
 public class UICharacterSkinSelector : MonoBehaviour
 {
-    private CharacterSkin characterSkin;
+    [SerializeField] private CharacterSkin characterSkin;
     
     [SerializeField] protected UIInteractiveObject interactiveObject;
     [SerializeField] protected Image portraitImage;
@@ -49,6 +49,7 @@ public class UICharacterSkinSelector : MonoBehaviour
     protected void Awake()
     {
         this.interactiveObject.SubmitEvent += OnSubmit;
+        this.CharacterSkin = this.characterSkin;
     }
 
     private void OnSubmit(UIInteractiveObject interactiveObject, UICursor cursor)

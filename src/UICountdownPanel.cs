@@ -85,7 +85,7 @@ public class UICountdownPanel : MonoBehaviour
             //Let the server know we are done with our local countdown
             this.gameObject.SetActive(false);
             // Called after disabling itself so the notification is sent only once.
-            NetworkGameManager.Instance.CallCmdNotifyCountdownExpired();
+            NetworkGameManager.Instance.CmdNotifyCountdownExpired();
         }
     }
 }

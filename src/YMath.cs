@@ -621,6 +621,34 @@ public static partial class YMath
         return SegmentIntersection(pointA1, pointA2, pointB1, pointB2, out _, tolerance);
     }
 
+    /// <summary>
+    /// Returns true if segments A and B cross, ends included within the tolerance, giving the
+    /// crossing point. Parallel segments never cross.
+    /// </summary>
+    public static bool SegmentIntersection(Vector2 pointA1, Vector2 pointA2, Vector2 pointB1, Vector2 pointB2, out Vector2 intersection, float tolerance = FloatTolerance)
+    {
+        Vector2 directionA = pointA2 - pointA1, directionB = pointB2 - pointB1;
+        float denominator = Cross(directionA, directionB);
+        intersection = Vector2.zero;
+        if (Mathf.Abs(denominator) <= tolerance * tolerance)
+        {
+            return false;
+        }
+
+        // Parameters along each segment, widened by the tolerance measured in world units.
+        float ta = Cross(pointB1 - pointA1, directionB) / denominator,
+              tb = Cross(pointB1 - pointA1, directionA) / denominator,
+              toleranceA = tolerance / directionA.magnitude,
+              toleranceB = tolerance / directionB.magnitude;
+        if (ta < -toleranceA || ta > 1 + toleranceA || tb < -toleranceB || tb > 1 + toleranceB)
+        {
+            return false;
+        }
+
+        intersection = pointA1 + ta * directionA;
+        return true;
+    }
+
     public static bool SegmentOvelapOnSameLine(Vector2 a1, Vector2 a2, Vector2 b1, Vector2 b2, out float overlapMagnitude)
     {
         overlapMagnitude = 0f;

@@ -463,6 +463,7 @@ namespace AudioTool
     {
       if (AudioPool.LogPlay)
       {
+        Debug.LogFormat("Play {0}", audioClip.name);
       }
 
       bool chockAudio = false;

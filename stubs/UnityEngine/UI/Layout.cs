@@ -1,0 +1,43 @@
+// Stand-in for Unity's UnityEngine.UI CanvasScaler (scale-with-screen-size mode, matching width or
+// height by matchWidthOrHeight, as the game's canvas uses) and AspectRatioFitter (sizes its
+// RectTransform to aspectRatio; the parent's rect, or the screen for a root, bounds Fit/Envelope).
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class CanvasScaler : UIBehaviour
+	{
+		public Vector2 referenceResolution = new Vector2(800, 600);
+		public float matchWidthOrHeight;
+
+		protected virtual void Update()
+		{
+			Canvas canvas = GetComponent<Canvas>();
+			if (canvas == null) return;
+			float logWidth = Mathf.Log(Screen.width / referenceResolution.x, 2), logHeight = Mathf.Log(Screen.height / referenceResolution.y, 2);
+			canvas.scaleFactor = Mathf.Pow(2, Mathf.Lerp(logWidth, logHeight, matchWidthOrHeight));
+		}
+	}
+
+	public class AspectRatioFitter : UIBehaviour
+	{
+		public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
+
+		public AspectMode aspectMode;
+		public float aspectRatio = 1;
+
+		protected virtual void Update()
+		{
+			RectTransform rectTransform = transform as RectTransform;
+			if (rectTransform == null || aspectMode == AspectMode.None) return;
+			RectTransform parent = transform.parent as RectTransform;
+			Vector2 size = rectTransform.sizeDelta, room = parent != null ? parent.rect.size : new Vector2(Screen.width, Screen.height);
+			if (aspectMode == AspectMode.WidthControlsHeight) size.y = size.x / aspectRatio;
+			else if (aspectMode == AspectMode.HeightControlsWidth) size.x = size.y * aspectRatio;
+			// Fit in a wider room, or envelope a narrower one: the room's height decides.
+			else if (room.x / room.y > aspectRatio == (aspectMode == AspectMode.FitInParent)) size = new Vector2(room.y * aspectRatio, room.y);
+			else size = new Vector2(room.x, room.x / aspectRatio);
+			rectTransform.sizeDelta = size;
+		}
+	}
+}

@@ -1,0 +1,188 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using AudioTool;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 14 (audio) through the start, then the audio library's rules in-process, on the pool and
+/// player prefabs that the start registers (AudioAssets) and blank clips.
+/// </summary>
+[Collection("Engine")]
+public class AudioTests
+{
+    [Fact]
+    public void MenuMusicAndAMenuSubmitPlay()
+    {
+        string output = HostRun.Run("wait 1\npress 0 Submit\nwait 1\n", ("SUMO_LOG_AUDIO", "1"));
+        Assert.Contains("Play MenuMusic", output);
+        Assert.Contains("Play Submit", output);
+    }
+
+    [Fact]
+    public void LoopStopsAfterTheMuteFadeOrFadesOutOverItsFadeOutScale()
+    {
+        Start();
+        SimpleAudioEvent cut = Event(Clip(1), true), faded = Event(Clip(1), true);
+        cut.Play(Vector3.zero);
+        faded.Play(Vector3.zero);
+        Engine.RunSeconds(0.5f);
+        cut.Stop();
+        faded.Stop(true);
+        Engine.RunSeconds(0.15f);
+        Assert.False(cut.Track.IsPlaying());
+        Assert.True(faded.Track.IsPlaying());
+        Assert.InRange(Source(faded).volume, 0.2f, 0.6f);
+        Engine.RunSeconds(0.2f);
+        Assert.False(faded.Track.IsPlaying());
+    }
+
+    [Fact]
+    public void PlayersThatPauseWithTheGameHoldAtTimeScaleZero()
+    {
+        Start();
+        SimpleAudioEvent sound = Event(Clip(2), false), music = Event(Clip(2), true);
+        sound.Play(Vector3.zero);
+        music.Play(Vector3.zero);
+        Engine.RunSeconds(0.5f);
+        Time.timeScale = 0;
+        Engine.RunSeconds(0.2f);
+        float soundTime = Source(sound).time, musicTime = Source(music).time;
+        Engine.RunSeconds(0.5f);
+        Assert.Equal(soundTime, Source(sound).time);
+        Assert.True(Source(music).time > musicTime);
+        Time.timeScale = 1;
+        Engine.RunSeconds(0.1f);
+        Assert.True(Source(sound).time > soundTime);
+    }
+
+    [Fact]
+    public void EmissionLimitRefusesPlaysOverTheRateUntilTheWindowEnds()
+    {
+        AudioClip clip = Start(new AudioClipSettings { EmissionLimit = AudioEmissionLimit.PerFrames, EmissionLimitRate = 2, EmissionLimitFramesInterval = 3 });
+        SimpleAudioEvent sound = Event(clip, false);
+        for (int i = 0; i < 3; i++)
+        {
+            sound.Play(Vector3.zero);
+        }
+
+        Assert.Equal(2, Sources(clip).Length);
+        Engine.RunSeconds(0.1f);
+        sound.Play(Vector3.zero);
+        Assert.Equal(3, Sources(clip).Length);
+    }
+
+    [Fact]
+    public void InstancesOfOneClipShareTheVolumeUpToTheCeiling()
+    {
+        var averages = new AudioClipSettings.VolumeAverageValues();
+        averages.AllocateArray(2);
+        averages.SetValue(0, 1);
+        averages.SetValue(1, 1);
+        AudioClip clip = Start(new AudioClipSettings { DistributeVolume = true, SamplesInterval = 0.5f, VolumeAverageValuesByChannel = new[] { averages } });
+        SimpleAudioEvent first = Event(clip, false), second = Event(clip, false);
+        first.Play(Vector3.zero);
+        second.Play(Vector3.zero);
+        Engine.RunSeconds(0.1f);
+        Assert.All(Sources(clip), s => Assert.Equal(0.5f, s.volume, 3));
+        first.Stop();
+        Engine.RunSeconds(0.25f);
+        Assert.Equal(1f, Sources(clip).Single().volume, 3);
+    }
+
+    [Fact]
+    public void PitchValuesGoRoundInOrder()
+    {
+        Start(prefab: p =>
+        {
+            p.PitchValues = p.gameObject.AddComponent<PitchValues>().Set("pitchValues", new List<float> { 0.5f, 2f });
+            p.PitchValues.Mode = PitchValues.PitchMode.Values;
+        });
+        SimpleAudioEvent sound = Event(Clip(0.2f), false);
+        var pitches = new List<float>();
+        for (int i = 0; i < 3; i++)
+        {
+            sound.Play(Vector3.zero);
+            pitches.Add(Source(sound).pitch);
+            Engine.RunSeconds(0.6f);
+        }
+
+        Assert.Equal(new[] { 0.5f, 2f, 0.5f }, pitches);
+    }
+
+    [Fact]
+    public void DelayedPlayCountsDownOnItsClockAndAsksBeforePlaying()
+    {
+        AudioClip scaled = Start(), unscaled = Clip(2), refused = Clip(2);
+        AudioClipPlayer prefab = Prefab(false);
+        AudioManager.PlayAudioDelayed(0.5f, false, prefab, scaled, Vector3.zero, null);
+        AudioManager.PlayAudioDelayed(0.5f, true, prefab, unscaled, Vector3.zero, null);
+        AudioManager.PlayAudioDelayed(0.5f, true, prefab, refused, Vector3.zero, () => false);
+        Time.timeScale = 0;
+        Engine.RunSeconds(1);
+        Assert.Empty(Sources(scaled));
+        Assert.Single(Sources(unscaled));
+        Assert.Empty(Sources(refused));
+        Time.timeScale = 1;
+        Engine.RunSeconds(0.4f);
+        Assert.Empty(Sources(scaled));
+        Engine.RunSeconds(0.2f);
+        Assert.Single(Sources(scaled));
+    }
+
+    /// <summary>
+    /// A fresh engine, the start's audio assets and an initialised AudioManager, whose static
+    /// state is cleared as a new process would have it. Returns a 1 s clip with the given
+    /// settings in the clip settings database; prefab may change the one-shot player prefab.
+    /// </summary>
+    private static AudioClip Start(AudioClipSettings settings = null, System.Action<AudioClipPlayer> prefab = null)
+    {
+        Engine.Reset();
+        typeof(AudioManager).GetMethod("OnApplicationQuit", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        typeof(AudioManager).GetProperty("ApplicationIsQuitting").SetValue(null, false);
+        AudioManager.StopAllAudio();
+        typeof(AudioClipSettingsDatabase).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        AudioAssets.Register();
+        prefab?.Invoke(Prefab(false));
+        AudioClip clip = Clip(1);
+        if (settings != null)
+        {
+            var database = Resources.Load<AudioClipSettingsDatabase>("AudioToolProResources/AudioClipSettingsDatabase");
+            var entries = (System.Collections.IList) typeof(AudioClipSettingsDatabase).GetField("entries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(database);
+            object entry = System.Activator.CreateInstance(typeof(AudioClipSettingsDatabase).GetNestedType("Entry", BindingFlags.NonPublic));
+            entries.Add(entry.Set("AudioClip", clip).Set("Settings", settings));
+        }
+
+        AudioManager.Initialise();
+        return clip;
+    }
+
+    private static AudioClip Clip(float seconds)
+    {
+        return AudioClip.Create("Clip", Mathf.RoundToInt(seconds * 1000), 1, 1000, false);
+    }
+
+    private static AudioClipPlayer Prefab(bool loop)
+    {
+        return Resources.Load<AudioClipPlayer>("AudioToolProResources/AudioPool/Prefabs/" + (loop ? "AudioClipPlayerLoop" : "AudioClipPlayer"));
+    }
+
+    private static SimpleAudioEvent Event(AudioClip clip, bool loop)
+    {
+        var audioEvent = new SimpleAudioEvent();
+        audioEvent.AudioTrack.Prefab = Prefab(loop);
+        audioEvent.AudioTrack.AudioClip = clip;
+        return audioEvent;
+    }
+
+    private static AudioSource[] Sources(AudioClip clip)
+    {
+        return Object.FindObjectsOfType<AudioSource>().Where(s => s.clip == clip).ToArray();
+    }
+
+    private static AudioSource Source(SimpleAudioEvent audioEvent)
+    {
+        return Sources(audioEvent.AudioTrack.AudioClip).Single();
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+// In-process tests share the engine's and the game's static state, so they never run in parallel.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Runs the start (host/) in a child process on a script, the way a user runs it, and returns
+/// what it printed. Each run gets its own PlayerPrefs file unless the caller names one.
+/// </summary>
+public static class HostRun
+{
+    public static string Run(string script, params (string Name, string Value)[] environment)
+    {
+        string hostDll = Path.Combine(AppContext.BaseDirectory, "Host.dll");
+        var info = new ProcessStartInfo("dotnet", "exec \"" + hostDll + "\"")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+            UseShellExecute = false,
+            WorkingDirectory = AppContext.BaseDirectory,
+        };
+        info.Environment["SUMO_PREFS"] = Path.Combine(Path.GetTempPath(), "sumo-" + Guid.NewGuid().ToString("N") + ".prefs");
+        foreach (var (name, value) in environment)
+        {
+            info.Environment[name] = value;
+        }
+
+        using (var process = Process.Start(info))
+        {
+            var error = process.StandardError.ReadToEndAsync();
+            process.StandardInput.Write(script);
+            process.StandardInput.Close();
+            string output = process.StandardOutput.ReadToEnd();
+            Assert.True(process.WaitForExit(180000), "host did not end");
+            return output + error.Result;
+        }
+    }
+}
