@@ -96,7 +96,7 @@ public static class ArenaScenes
     /// </summary>
     private static GameObject Fighter()
     {
-        GameObject fighter = Assets.Prefab("Player");
+        GameObject fighter = Assets.NetworkPrefab("Player", false);
         var body = fighter.AddComponent<Rigidbody2D>();
         body.gravityScale = 0;
         body.drag = 2;

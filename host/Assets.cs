@@ -5,6 +5,7 @@ using System.Reflection;
 using AudioTool;
 using Rewired;
 using UnityEngine;
+using UnityEngine.Networking;
 using static Build;
 
 /// <summary>
@@ -59,14 +60,22 @@ public static class Assets
         ArenaSelectorPrefab = interactive.gameObject.AddComponent<UIArenaSelector>()
             .Set("interactiveObject", interactive).Set("previewImage", preview).Set("nameText", name);
 
-        PlayerInputSenderPrefab = Prefab("PlayerInputSender").AddComponent<PlayerInputSender>();
-        NetworkClockPrefab = Prefab("NetworkClock").AddComponent<NetworkClock>();
-        NetworkGameManagerPrefab = Prefab("NetworkGameManager").AddComponent<NetworkGameManager>();
+        PlayerInputSenderPrefab = NetworkPrefab("PlayerInputSender", true).AddComponent<PlayerInputSender>();
+        NetworkClockPrefab = NetworkPrefab("NetworkClock", false).AddComponent<NetworkClock>();
+        NetworkGameManagerPrefab = NetworkPrefab("NetworkGameManager", true).AddComponent<NetworkGameManager>();
     }
 
     public static GameObject Prefab(string name)
     {
         return GameObject.CreatePrefab(name);
+    }
+
+    /// <summary>A networked prefab; a client-driven one has local player authority.</summary>
+    public static GameObject NetworkPrefab(string name, bool localPlayerAuthority)
+    {
+        GameObject prefab = Prefab(name);
+        prefab.AddComponent<NetworkIdentity>().localPlayerAuthority = localPlayerAuthority;
+        return prefab;
     }
 
     public static Sprite Placeholder(string name, int width = 100, int height = 100)

@@ -19,7 +19,7 @@ public static class MainMenuScene
         Transform root = menu.transform;
 
         Transform logoScreen = Screen(root, "LogoScreen");
-        var logo = Button(logoScreen, "Logo", "Circle of Sumo", 960, 540, 600, 300);
+        var logo = Button(logoScreen, "Logo", "Sumo", 960, 540, 600, 300);
         var logoAnimator = logo.gameObject.AddComponent<Animator>();
         logoAnimator.runtimeAnimatorController = Animators.Single("LogoIntro");
         logoAnimator.enabled = false;

@@ -196,6 +196,12 @@ public class ScriptRunner
         }
 
         string text = TextOf(transform.gameObject);
+        var image = transform.GetComponent<Image>();
+        if (text == null && image != null && image.sprite != null)
+        {
+            text = image.sprite.name;
+        }
+
         var interactive = transform.GetComponent<UIInteractiveObject>();
         var selectable = transform.GetComponent<Selectable>();
         string mark = interactive != null ? (interactive.IsInteractive ? " [button]" : " [button, off]")

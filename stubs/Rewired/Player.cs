@@ -19,18 +19,36 @@ namespace Rewired
 		public void HostSetButton(string actionName, bool held) { pending[ReInput.mapping.Id(actionName)] = held ? 1 : 0; }
 		public void HostSetAxis(string actionName, float value) { pending[ReInput.mapping.Id(actionName)] = value; }
 
+		// Presses and releases since the last fixed step, so a FixedUpdate reader sees each edge once
+		// even when a frame runs no fixed step.
+		private HashSet<int> downSinceFixed = new HashSet<int>(), upSinceFixed = new HashSet<int>(), fixedDown = new HashSet<int>(), fixedUp = new HashSet<int>();
+
 		internal void BeginFrame()
 		{
 			previous = current;
 			current = new Dictionary<int, float>(pending);
+			foreach(int action in current.Keys.Union(previous.Keys))
+			{
+				bool held = Value(current, action) != 0, wasHeld = Value(previous, action) != 0;
+				if(held && !wasHeld) downSinceFixed.Add(action);
+				if(!held && wasHeld) upSinceFixed.Add(action);
+			}
+		}
+
+		internal void BeginFixedStep()
+		{
+			fixedDown = downSinceFixed;
+			fixedUp = upSinceFixed;
+			downSinceFixed = new HashSet<int>();
+			upSinceFixed = new HashSet<int>();
 		}
 
 		private static float Value(Dictionary<int, float> values, int actionId) { float v; return values.TryGetValue(actionId, out v) ? v : 0; }
 
 		public Vector2 GetAxis2D(int xAxisActionId, int yAxisActionId) { return new Vector2(Value(current, xAxisActionId), Value(current, yAxisActionId)); }
 		public bool GetButton(int actionId) { return Value(current, actionId) != 0; }
-		public bool GetButtonDown(int actionId) { return GetButton(actionId) && Value(previous, actionId) == 0; }
-		public bool GetButtonUp(int actionId) { return !GetButton(actionId) && Value(previous, actionId) != 0; }
+		public bool GetButtonDown(int actionId) { return Time.inFixedStep ? fixedDown.Contains(actionId) : GetButton(actionId) && Value(previous, actionId) == 0; }
+		public bool GetButtonUp(int actionId) { return Time.inFixedStep ? fixedUp.Contains(actionId) : !GetButton(actionId) && Value(previous, actionId) != 0; }
 		public bool GetButtonUp(string actionName) { return GetButtonUp(ReInput.mapping.Id(actionName)); }
 
 		// Stand-in for Rewired.Player.ControllerHelper: the controllers assigned to this player.

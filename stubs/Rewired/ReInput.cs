@@ -35,6 +35,7 @@ namespace Rewired
 		}
 
 		public static void BeginFrameInternal() { foreach(Player player in players.AllPlayers) player.BeginFrame(); }
+		public static void BeginFixedStepInternal() { foreach(Player player in players.AllPlayers) player.BeginFixedStep(); }
 
 		// Actions are configuration (Rewired's input manager data), so they survive a reset.
 		public static void ResetInternal()

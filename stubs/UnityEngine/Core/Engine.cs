@@ -37,6 +37,7 @@ namespace UnityEngine
             {
                 Time.fixedNow += Time.fixedDeltaTime;
                 Time.inFixedStep = true;
+                Guard(Rewired.ReInput.BeginFixedStepInternal);
                 Broadcast("FixedUpdate");
                 Guard(() => MovementEffects.Timing.RunSegmentInternal(MovementEffects.Segment.FixedUpdate));
                 Guard(() => DG.Tweening.DOTween.StepInternal(true));

@@ -30,8 +30,8 @@ namespace UnityEngine.Networking
 
     public class NetworkClient
     {
-        public NetworkConnection connection { get; internal set; }
-        public bool isConnected { get; internal set; }
+        internal NetworkConnection connection;
+        internal bool isConnected;
 
         // Round-trip time in milliseconds; the local client of a host has none.
         public int GetRTT() { return 0; }
@@ -39,11 +39,9 @@ namespace UnityEngine.Networking
 
     public static class LogFilter
     {
-        public const int Developer = 0, Debug = 1, Info = 2, Warn = 3, Error = 4;
-        public static int currentLogLevel = Info;
-        public static bool logDebug { get { return currentLogLevel <= Debug; } }
-        public static bool logWarn { get { return currentLogLevel <= Warn; } }
-        public static bool logError { get { return currentLogLevel <= Error; } }
+        public static int currentLogLevel = 2; // Info: Developer 0, Debug 1, Info 2, Warn 3, Error 4
+        public static bool logDebug { get { return currentLogLevel <= 1; } }
+        public static bool logWarn { get { return currentLogLevel <= 3; } }
     }
 
     public static class NetworkServer
@@ -53,14 +51,10 @@ namespace UnityEngine.Networking
         private static readonly Queue<Action> localClientMessages = new Queue<Action>();
         private static uint nextNetId = 1;
 
-        public static bool active { get; private set; }
-        public static bool localClientActive { get; private set; }
+        public static bool active { get; internal set; }
         public static ReadOnlyCollection<NetworkConnection> connections { get; } = connectionList.AsReadOnly();
         internal static NetworkConnection localConnection { get; private set; }
 
-        internal static void Listen() { active = true; }
-
-        // Queues a message to the local client.
         internal static void PostToLocalClient(Action message) { localClientMessages.Enqueue(message); }
 
         // Called once a frame by the engine: delivers the messages queued before this step (those
@@ -77,13 +71,10 @@ namespace UnityEngine.Networking
 
         public static void ResetInternal()
         {
-            connectionList.Clear();
+            Shutdown();
             objects.Clear();
-            localClientMessages.Clear();
-            active = localClientActive = false;
-            localConnection = null;
             nextNetId = 1;
-            ClientScene.ResetInternal();
+            ClientScene.ready = false;
             NetworkManager.ResetInternal();
         }
 
@@ -91,20 +82,13 @@ namespace UnityEngine.Networking
         internal static NetworkConnection AddLocalClient()
         {
             localConnection = new NetworkConnection { address = "localClient" };
-            if (connectionList.Count == 0) connectionList.Add(localConnection);
-            else connectionList[0] = localConnection;
-            localClientActive = true;
-            // Objects spawned before the local client existed start on it now.
-            foreach (var identity in objects.Values)
-            {
-                if (identity && !identity.isClient) identity.StartClient();
-            }
+            connectionList.Insert(0, localConnection);
             return localConnection;
         }
 
-        public static void Shutdown()
+        internal static void Shutdown()
         {
-            active = localClientActive = false;
+            active = false;
             connectionList.Clear();
             localConnection = null;
             localClientMessages.Clear();
@@ -134,19 +118,16 @@ namespace UnityEngine.Networking
             if (identity != null) SpawnIdentity(identity);
         }
 
+        // Objects with local player authority wait for a client to be given it; others belong to
+        // the server.
         private static void SpawnIdentity(NetworkIdentity identity)
         {
             if (identity.markedForReset) identity.ResetState();
-            if (identity.netId.IsEmpty())
-            {
-                identity.netId = new NetworkInstanceId(nextNetId++);
-            }
+            if (identity.netId.IsEmpty()) identity.netId = new NetworkInstanceId(nextNetId++);
             objects[identity.netId] = identity;
-            identity.isServer = true;
-            identity.hasAuthority = !identity.localPlayerAuthority;
+            identity.server = true;
             identity.Each(b => b.OnStartServer());
-            if (localClientActive) identity.StartClient();
-            if (identity.hasAuthority) identity.Each(b => b.OnStartAuthority());
+            if (!identity.localPlayerAuthority) identity.StartAuthority();
         }
 
         public static bool SpawnWithClientAuthority(GameObject obj, NetworkConnection conn)
@@ -164,14 +145,13 @@ namespace UnityEngine.Networking
                 Debug.LogError("AssignClientAuthority can only be used for NetworkIdentity component with LocalPlayerAuthority set.");
                 return false;
             }
-            identity.clientAuthorityOwner = conn;
             // The owner learns of its authority through a message.
-            if (conn == localConnection) PostToLocalClient(() => { if (identity) identity.SetAuthority(true); });
+            if (conn == localConnection) PostToLocalClient(() => { if (identity) identity.StartAuthority(); });
             return true;
         }
 
         // Spawns the scene's network objects that are not spawned yet.
-        public static void SpawnObjects()
+        internal static void SpawnObjects()
         {
             if (!active) return;
             foreach (var identity in Object.FindObjectsOfType<NetworkIdentity>())
@@ -182,22 +162,18 @@ namespace UnityEngine.Networking
             }
         }
 
+        // The local client's player is set up at once: authority, then local player.
         public static bool AddPlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId)
         {
             var identity = GetIdentity(player, "AddPlayer:");
             if (identity == null) return false;
             conn.players.Add(identity);
             identity.connectionToClient = conn;
-            identity.playerControllerId = playerControllerId;
-            SetClientReady(conn);
+            conn.isReady = true;
             SpawnIdentity(identity);
-            // The local client's player is set up at once: owner, authority, local player.
             if (conn == localConnection)
             {
-                identity.clientAuthorityOwner = conn;
-                identity.connectionToServer = ClientScene.readyConnection;
-                identity.SetAuthority(true);
-                identity.isLocalPlayer = true;
+                identity.StartAuthority();
                 identity.Each(b => b.OnStartLocalPlayer());
             }
             return true;
@@ -208,7 +184,6 @@ namespace UnityEngine.Networking
             var identity = GetIdentity(obj, "NetworkServer.Destroy:");
             if (identity == null) return;
             objects.Remove(identity.netId);
-            if (localClientActive) identity.Each(b => b.OnNetworkDestroy());
             Object.Destroy(obj);
             identity.markedForReset = true;
         }
@@ -227,23 +202,13 @@ namespace UnityEngine.Networking
             objects.Clear();
         }
 
-        public static void SetClientReady(NetworkConnection conn)
-        {
-            conn.isReady = true;
-        }
-
-        public static void SetClientNotReady(NetworkConnection conn)
-        {
-            if (!conn.isReady) return;
-            conn.isReady = false;
-            if (conn == localConnection) PostToLocalClient(() => ClientScene.ready = false);
-        }
-
         public static void SetAllClientsNotReady()
         {
             foreach (var conn in connectionList)
             {
-                if (conn != null) SetClientNotReady(conn);
+                if (conn == null || !conn.isReady) continue;
+                conn.isReady = false;
+                if (conn == localConnection) PostToLocalClient(() => ClientScene.ready = false);
             }
         }
     }
@@ -251,13 +216,6 @@ namespace UnityEngine.Networking
     public static class ClientScene
     {
         public static bool ready { get; internal set; }
-        public static NetworkConnection readyConnection { get; private set; }
-
-        internal static void ResetInternal()
-        {
-            ready = false;
-            readyConnection = null;
-        }
 
         // The host's client shares the server's objects.
         public static GameObject FindLocalObject(NetworkInstanceId netId)
@@ -265,51 +223,26 @@ namespace UnityEngine.Networking
             return NetworkServer.FindLocalObject(netId);
         }
 
-        public static bool Ready(NetworkConnection conn)
+        // Readying the local client readies its connection on the server (OnServerReady).
+        internal static void Ready()
         {
             if (ready)
             {
                 Debug.LogError("A connection has already been set as ready. There can only be one.");
-                return false;
+                return;
             }
             ready = true;
-            readyConnection = conn;
-            var server = NetworkServer.localConnection;
-            if (server != null)
-            {
-                if (NetworkManager.singleton != null) NetworkManager.singleton.OnServerReady(server);
-                else NetworkServer.SetClientReady(server);
-            }
-            return true;
+            NetworkManager.singleton.OnServerReady(NetworkServer.localConnection);
         }
 
-        public static bool AddPlayer(short playerControllerId)
+        internal static void AddPlayer()
         {
-            return AddPlayer(readyConnection, playerControllerId);
-        }
-
-        public static bool AddPlayer(NetworkConnection readyConn, short playerControllerId)
-        {
-            if (readyConn == null || !ready)
-            {
-                Debug.LogError("Must call AddPlayer() with a connection the first time to become ready.");
-                return false;
-            }
-            var server = NetworkServer.localConnection;
-            if (server != null && NetworkManager.singleton != null) NetworkManager.singleton.OnServerAddPlayer(server, playerControllerId);
-            return true;
+            NetworkManager.singleton.OnServerAddPlayer(NetworkServer.localConnection, 0);
         }
 
         internal static bool HasLivePlayer()
         {
-            var server = NetworkServer.localConnection;
-            return server != null && server.players.Exists(p => p);
-        }
-
-        internal static void Shutdown()
-        {
-            ResetInternal();
-            NetworkServer.DestroyAllClientObjects();
+            return NetworkServer.localConnection.players.Exists(p => p);
         }
     }
 }

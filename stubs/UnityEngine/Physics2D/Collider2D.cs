@@ -8,17 +8,19 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
-        [NonSerialized] internal Rigidbody2D body; // cached for the current step
+        // Cached for the current step: body, world centre and radius.
+        [NonSerialized] internal Rigidbody2D body;
+        [NonSerialized] internal Vector2 center;
+        [NonSerialized] internal float size;
 
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
-        internal Vector2 Center => transform.position;
-        internal abstract float WorldRadius { get; }
+        internal abstract Collider2D Refresh();
 
         public int Cast(Vector2 direction, RaycastHit2D[] results, float distance = Mathf.Infinity, bool ignoreSiblingColliders = true)
         {
             if (distance != 0f) throw new NotSupportedException("Only zero-distance casts (current overlaps) are stood in for.");
-            Rigidbody2D own = attachedRigidbody;
+            Rigidbody2D own = Refresh().body;
             int n = 0;
             foreach (Collider2D c in Physics2D.LiveColliders())
             {
@@ -34,9 +36,13 @@ namespace UnityEngine
     public class CircleCollider2D : Collider2D
     {
         public float radius = 0.5f;
-        internal override float WorldRadius
+        internal override Collider2D Refresh()
         {
-            get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); }
+            Vector3 s = transform.lossyScale;
+            body = attachedRigidbody;
+            center = transform.position;
+            size = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y));
+            return this;
         }
     }
 

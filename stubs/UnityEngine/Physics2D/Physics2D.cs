@@ -1,9 +1,8 @@
 // Stand-in for Unity's UnityEngine.Physics2D (Box2D world). Host hooks StepInternal (one fixed
 // step: bodies move, overlaps between non-trigger colliders of different bodies are pushed apart
-// with a mass-weighted impulse, then trigger/collision enter, stay and exit messages go to each
+// with a mass-weighted impulse, then trigger/collision enter and exit messages go to each
 // collider's GameObject and its body's GameObject) and ResetInternal. As in Unity, a pair needs a
 // dynamic body on one side and colliders of one body never meet. Colliders are circles.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -30,12 +29,7 @@ namespace UnityEngine
         internal static List<Collider2D> LiveColliders()
         {
             var list = new List<Collider2D>();
-            foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
-            {
-                if (!c.enabled) continue;
-                c.body = c.attachedRigidbody;
-                list.Add(c);
-            }
+            foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>()) if (c.enabled) list.Add(c.Refresh());
             return list;
         }
 
@@ -46,16 +40,16 @@ namespace UnityEngine
         {
             float dt = Time.fixedDeltaTime;
             foreach (Rigidbody2D r in Object.FindObjectsOfType<Rigidbody2D>()) r.Integrate(dt);
-            List<Collider2D> cols = LiveColliders();
+            List<Collider2D> cols = LiveColliders(), solid = cols.FindAll(c => !c.isTrigger);
             for (int pass = 0, found = 1; pass < 4 && found > 0; pass++)
             {
                 found = 0;
-                for (int i = 0; i < cols.Count; i++)
-                    for (int j = i + 1; j < cols.Count; j++)
+                for (int i = 0; i < solid.Count; i++)
+                    for (int j = i + 1; j < solid.Count; j++)
                     {
-                        Collider2D a = cols[i], b = cols[j];
-                        if (a.isTrigger || b.isTrigger || !Meet(a, b) || !Touch(a, b, 0f, out Vector2 n, out float d)) continue;
-                        Separate(a.body, b.body, n, d);
+                        Collider2D a = solid[i], b = solid[j];
+                        if (!Meet(a, b) || !Touch(a, b, 0f, out Vector2 n, out float d)) continue;
+                        Separate(a.body, b.body, n, d, cols);
                         found++;
                     }
             }
@@ -73,21 +67,27 @@ namespace UnityEngine
             foreach (var e in before)
                 if (!contacts.TryGetValue(e.Key, out Contact c) || c.trigger != e.Value.trigger) Send(e.Value, "Exit");
             foreach (var e in contacts)
-                Send(e.Value, before.TryGetValue(e.Key, out Contact c) && c.trigger == e.Value.trigger ? "Stay" : "Enter");
+                if (!before.TryGetValue(e.Key, out Contact c) || c.trigger != e.Value.trigger) Send(e.Value, "Enter");
         }
 
         // Pushes the pair apart along n (from a to b) by the overlap d, shared by inverse mass, and
         // removes their approaching speed (no bounce, as with Unity's default material).
-        static void Separate(Rigidbody2D a, Rigidbody2D b, Vector2 n, float d)
+        static void Separate(Rigidbody2D a, Rigidbody2D b, Vector2 n, float d, List<Collider2D> cols)
         {
             float ia = a != null ? a.InverseMass : 0f, ib = b != null ? b.InverseMass : 0f, s = ia + ib;
             if (s == 0f || d <= 0f) return;
-            if (ia > 0f) a.position -= n * (d * ia / s);
-            if (ib > 0f) b.position += n * (d * ib / s);
+            if (ia > 0f) Shift(a, n * (-d * ia / s), cols);
+            if (ib > 0f) Shift(b, n * (d * ib / s), cols);
             float approach = Vector2.Dot((b != null ? b.ContactVelocity : Vector2.zero) - (a != null ? a.ContactVelocity : Vector2.zero), n);
             if (approach >= 0f) return;
             if (ia > 0f) a.velocity += n * (approach * ia / s);
             if (ib > 0f) b.velocity -= n * (approach * ib / s);
+        }
+
+        static void Shift(Rigidbody2D body, Vector2 by, List<Collider2D> cols)
+        {
+            body.position += by;
+            foreach (Collider2D c in cols) if (c.body == body) c.center += by;
         }
 
         static void Send(Contact c, string phase)
@@ -109,10 +109,10 @@ namespace UnityEngine
         // d is the overlap depth (negative for a gap).
         internal static bool Touch(Collider2D a, Collider2D b, float slop, out Vector2 n, out float d)
         {
-            Vector2 delta = b.Center - a.Center;
+            Vector2 delta = b.center - a.center;
             float m = delta.magnitude;
             n = m > 1e-6f ? delta / m : Vector2.right;
-            d = a.WorldRadius + b.WorldRadius - m;
+            d = a.size + b.size - m;
             return d > -slop;
         }
     }

@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.Rigidbody2D and its enums: a body whose position and rotation
 // are its Transform's; Physics2D.StepInternal integrates forces, impulses, gravity and linear drag
 // (Box2D's v *= 1 / (1 + drag * dt)) and applies MovePosition targets at the next step.
-using System;
 
 namespace UnityEngine
 {
