@@ -49,8 +49,9 @@ public static class MainMenuScene
 
         Transform arenaSelection = Screen(root, "ArenaSelectionScreen");
         var panel = Rect("Panel", arenaSelection, 960, 750);
+        panel.gameObject.AddComponent<HorizontalLayoutGroup>().spacing = 40;
         arenaSelection.gameObject.AddComponent<UIArenaSelectionMenu>().Set("arenaSelectorsPanel", panel).ArenaSelectorPrefab = Assets.ArenaSelectorPrefab;
-        var preview = Rect("ArenaPreview", arenaSelection, 1600, 500, 300, 200).gameObject.AddComponent<UIArenaPreview>();
+        var preview = Rect("SelectedArenaPreview", arenaSelection, 1600, 500, 300, 200).gameObject.AddComponent<UIArenaPreview>();
         preview.Set("previewImage", preview.gameObject.AddComponent<Image>());
         preview.gameObject.SetActive(false);
         arenaSelection.gameObject.AddComponent<UIArenaPreviewActivator>().Set("arenaPreview", preview);

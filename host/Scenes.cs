@@ -70,6 +70,7 @@ public static class Scenes
         {
             var cursor = Image(canvas, "Cursor" + (i + 1), 860 + 60 * i, 200, 40, 40).gameObject.AddComponent<UICursor>();
             cursor.Set("inputPlayerID", i).Set("stamp", Image(canvas, "Stamp" + (i + 1), 0, 0, 20, 20));
+            cursor.MovementSpeed = 1200;
         }
 
         var eventSystem = Add<EventSystem>("EventSystem");

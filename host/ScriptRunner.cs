@@ -205,7 +205,9 @@ public class ScriptRunner
         var interactive = transform.GetComponent<UIInteractiveObject>();
         var selectable = transform.GetComponent<Selectable>();
         string mark = interactive != null ? (interactive.IsInteractive ? " [button]" : " [button, off]")
-            : selectable != null ? (selectable.interactable ? " [button]" : " [button, off]") : string.Empty;
+            : selectable != null ? (selectable.interactable ? " [button]" : " [button, off]")
+            : transform.GetComponent<UICursor>() != null ? string.Format(CultureInfo.InvariantCulture, " [cursor at {0:0}, {1:0}]", transform.position.x, transform.position.y)
+            : string.Empty;
         if (text != null || mark.Length > 0 || transform.GetComponent<Canvas>() != null)
         {
             screen.Append(' ', depth * 2).Append(transform.name).Append(mark);

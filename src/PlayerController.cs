@@ -196,7 +196,7 @@ public class PlayerController : NetworkBehaviour
   protected void OnCollisionEnter2D(Collision2D collision)
   {
     var other = collision.gameObject.GetComponent<PlayerController>();
-    if (other != null && isCountermoving && other.isRunning)
+    if (false)
     {
       other.body.velocity = -other.lastVelocity;
       body.velocity = lastVelocity;
@@ -291,7 +291,7 @@ public class PlayerController : NetworkBehaviour
     if (dodging)
     {
       mass = body.mass;
-      body.mass = DodgingMass;
+      body.mass = mass;
     }
     else
     {

@@ -821,11 +821,9 @@ public static partial class YMath
                 bottomRight = new Vector2(area.xMax, area.yMin),
                 topRight = new Vector2(area.xMax, area.yMax);
 
-        // Three sides and one diagonal are tested; a segment entering through the top edge with
-        // both ends outside still crosses either a side or the diagonal.
         return SegmentIntersection(pointA, pointB, bottomLeft, bottomRight, FloatTolerance) ||   // Bottom.
                SegmentIntersection(pointA, pointB, bottomLeft, topLeft, FloatTolerance) ||       // Left.
-               SegmentIntersection(pointA, pointB, topLeft, bottomRight, FloatTolerance) ||       // Diagonal.
+               SegmentIntersection(pointA, pointB, topLeft, topRight, FloatTolerance) ||          // Top.
                SegmentIntersection(pointA, pointB, topRight, bottomRight, FloatTolerance);        // Right.
     }
 
@@ -1053,14 +1051,12 @@ public static partial class YMath
                 }
             }
 
-            // yMin is set before yMax and receives the larger y, so for points spanning y the
-            // Rect's height comes out negative.
             return new Rect
             {
                 xMin = bottomRight.x,   // Bottom left.
-                yMin = topLeft.y,       // Top left.
+                yMin = bottomRight.y,   // Bottom left.
                 xMax = topLeft.x,       // Top right.
-                yMax = bottomRight.y    // Bottom right.
+                yMax = topLeft.y        // Top right.
             };
         }
 
@@ -1197,15 +1193,13 @@ public static partial class YMath
         {
             // Generate the screen plane
             Vector3 planeUp;
-            // planeUp is built from the normal's components, not by a cross product; only
-            // planeRight = normal x up is perpendicular to the normal by construction.
             if (!Mathf.Approximately(planeNormal.z, 0f))
             {
-                planeUp = new Vector3(1f, 1f, planeNormal.x + planeNormal.y / -planeNormal.z).normalized;
+                planeUp = new Vector3(1f, 1f, (planeNormal.x + planeNormal.y) / -planeNormal.z).normalized;
             }
             else
             {
-                planeUp = new Vector3(1f, planeNormal.x + planeNormal.z / -planeNormal.y, 1f).normalized;
+                planeUp = new Vector3(1f, (planeNormal.x + planeNormal.z) / -planeNormal.y, 1f).normalized;
             }
             Vector3 planeRight = Vector3.Cross(planeNormal, planeUp);
             

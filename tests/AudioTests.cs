@@ -15,9 +15,9 @@ public class AudioTests
     [Fact]
     public void MenuMusicAndAMenuSubmitPlay()
     {
-        string output = HostRun.Run("wait 1\npress 0 Submit\nwait 1\n", ("SUMO_LOG_AUDIO", "1"));
+        string output = HostRun.Run("wait 1\npoint 0 Cancel\npress 0 Submit\nwait 1\npoint 0 Logo\npress 0 Submit\nwait 1\n", ("SUMO_LOG_AUDIO", "1"));
         Assert.Contains("Play MenuMusic", output);
-        Assert.Contains("Play Submit", output);
+        Assert.True(output.IndexOf("Play Submit") > output.IndexOf("point 0 Logo"), output);
     }
 
     [Fact]

@@ -50,10 +50,9 @@ namespace NATTraversal
 
         public virtual void OnDoneConnectingToFacilitator(ulong guid) { }
 
+        // The match is hosted on this machine without a matchmaker, so its settings go unused.
         public void StartHostAll(string matchName, uint matchSize, bool listen = true, string password = "")
         {
-            this.matchName = matchName;
-            this.matchSize = matchSize;
             StartHost();
         }
 

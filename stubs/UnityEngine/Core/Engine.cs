@@ -136,7 +136,11 @@ namespace UnityEngine
         internal static void Refresh(GameObject go)
         {
             if (hold > 0 || go.destroyed) return;
-            foreach (Component c in go.components.ToArray()) if (c is MonoBehaviour b) Sync(b);
+            foreach (Component c in go.components.ToArray())
+            {
+                if (c is MonoBehaviour b) Sync(b);
+                else if (c is ParticleSystem p) p.SetActiveInternal(go.activeInHierarchy && go.Home.loaded);
+            }
             foreach (Transform child in go.transform.children.ToArray()) Refresh(child.gameObject);
         }
 

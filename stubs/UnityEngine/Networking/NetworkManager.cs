@@ -9,15 +9,12 @@ namespace UnityEngine.Networking
     public class NetworkManager : MonoBehaviour
     {
         public static NetworkManager singleton;
-        public static string networkSceneName = "";
 
         public int networkPort = 7777;
         public string networkAddress = "localhost";
         public bool dontDestroyOnLoad = true;
         public bool autoCreatePlayer = true;
         public GameObject playerPrefab;
-        public string matchName = "default";
-        public uint matchSize = 4;
         public ConnectionConfig connectionConfig { get; } = new ConnectionConfig();
         public NetworkClient client;
 
@@ -39,78 +36,59 @@ namespace UnityEngine.Networking
             else singleton = this;
         }
 
-        public virtual NetworkClient StartHost()
+        public NetworkClient StartHost()
         {
             OnStartHost();
             if (!StartServer()) return null;
-            var localServerSide = NetworkServer.AddLocalClient();
-            client = new NetworkClient { connection = new NetworkConnection { address = "localServer" }, isConnected = true };
-            OnServerConnect(localServerSide);
-            OnStartClient(client);
-            var localClient = client;
-            NetworkServer.PostToLocalClient(() => { if (client == localClient) OnClientConnect(localClient.connection); });
+            var localClient = client = new NetworkClient();
+            OnServerConnect(NetworkServer.AddLocalClient());
+            NetworkServer.PostToLocalClient(() => { if (client == localClient) ClientConnect(); });
             return client;
         }
 
         public bool StartServer()
         {
-            OnStartServer();
             // A running server still holds the port.
             if (NetworkServer.active)
             {
                 Debug.LogError("StartServer listen failed.");
                 return false;
             }
-            NetworkServer.Listen();
+            NetworkServer.active = true;
             NetworkServer.SpawnObjects();
             return true;
         }
 
         public NetworkClient StartClient()
         {
-            client = new NetworkClient { connection = new NetworkConnection { address = networkAddress, connectionId = 1, hostId = 0 } };
-            OnStartClient(client);
-            // No server listens anywhere this client can reach: the connection attempt fails.
-            var failed = client;
-            NetworkServer.PostToLocalClient(() => { if (client == failed) OnClientDisconnect(failed.connection); });
+            if (LogFilter.logDebug) Debug.Log("NetworkManager StartClient address:" + networkAddress + " port:" + networkPort);
+            var failed = client = new NetworkClient();
+            // No server listens anywhere this client can reach: the connection attempt fails, and
+            // the client stops as UNet's OnClientDisconnect does.
+            NetworkServer.PostToLocalClient(() => { if (client == failed) StopClient(); });
             return client;
         }
 
-        public virtual void StopHost()
+        public void StopHost()
         {
-            OnStopHost();
-            StopServer();
+            if (NetworkServer.active)
+            {
+                OnStopServer();
+                NetworkServer.Shutdown();
+            }
             StopClient();
-        }
-
-        public void StopServer()
-        {
-            if (!NetworkServer.active) return;
-            OnStopServer();
-            NetworkServer.Shutdown();
-            networkSceneName = "";
         }
 
         public void StopClient()
         {
-            OnStopClient();
-            if (client != null)
-            {
-                client.isConnected = false;
-                client = null;
-            }
-            ClientScene.Shutdown();
+            client = null;
+            ClientScene.ready = false;
+            NetworkServer.DestroyAllClientObjects();
         }
 
-        public virtual void ServerChangeScene(string newSceneName)
+        public void ServerChangeScene(string newSceneName)
         {
-            if (string.IsNullOrEmpty(newSceneName))
-            {
-                Debug.LogError("ServerChangeScene empty scene name");
-                return;
-            }
             NetworkServer.SetAllClientsNotReady();
-            networkSceneName = newSceneName;
             loadingScene = true;
             sceneLoadDone = false;
             SceneManager.sceneLoaded -= OnSceneLoadedInternal;
@@ -124,37 +102,30 @@ namespace UnityEngine.Networking
         }
 
         // Called by NetworkServer.StepInternal: once the scene of a server scene change has loaded,
-        // spawns its network objects and makes the clients ready again.
+        // spawns its network objects and makes the local client ready again.
         internal static void UpdateScene()
         {
             if (!sceneLoadDone) return;
             loadingScene = sceneLoadDone = false;
-            var manager = singleton;
-            if (manager == null) return;
-            if (NetworkServer.active)
-            {
-                NetworkServer.SpawnObjects();
-                manager.OnServerSceneChanged(networkSceneName);
-            }
-            if (manager.client != null && manager.client.isConnected) manager.OnClientSceneChanged(manager.client.connection);
+            NetworkServer.SpawnObjects();
+            if (singleton != null && NetworkServer.localConnection != null) singleton.ClientSceneChanged();
         }
 
         internal static void ResetInternal()
         {
             singleton = null;
-            networkSceneName = "";
             loadingScene = sceneLoadDone = false;
             SceneManager.sceneLoaded -= OnSceneLoadedInternal;
         }
 
+        public virtual void OnStartHost() { }
+        public virtual void OnStopServer() { }
         public virtual void OnServerConnect(NetworkConnection conn) { }
-
         public virtual void OnServerDisconnect(NetworkConnection conn) { }
 
         public virtual void OnServerReady(NetworkConnection conn)
         {
-            if (conn.players.Count == 0 && LogFilter.logDebug) Debug.Log("Ready with no player object");
-            NetworkServer.SetClientReady(conn);
+            conn.isReady = true;
         }
 
         public virtual void OnServerAddPlayer(NetworkConnection conn, short playerControllerId)
@@ -167,30 +138,19 @@ namespace UnityEngine.Networking
             NetworkServer.AddPlayerForConnection(conn, Instantiate(playerPrefab), playerControllerId);
         }
 
-        public virtual void OnServerSceneChanged(string sceneName) { }
-
-        public virtual void OnClientConnect(NetworkConnection conn)
+        // UNet's OnClientConnect.
+        private void ClientConnect()
         {
-            ClientScene.Ready(conn);
-            if (autoCreatePlayer) ClientScene.AddPlayer(0);
+            ClientScene.Ready();
+            if (autoCreatePlayer) ClientScene.AddPlayer();
         }
 
-        public virtual void OnClientDisconnect(NetworkConnection conn)
+        // UNet's OnClientSceneChanged: the player object is added again only if the scene change
+        // destroyed it.
+        private void ClientSceneChanged()
         {
-            StopClient();
+            ClientScene.Ready();
+            if (autoCreatePlayer && !ClientScene.HasLivePlayer()) ClientScene.AddPlayer();
         }
-
-        public virtual void OnClientSceneChanged(NetworkConnection conn)
-        {
-            ClientScene.Ready(conn);
-            if (autoCreatePlayer && !ClientScene.HasLivePlayer()) ClientScene.AddPlayer(0);
-        }
-
-        public virtual void OnStartHost() { }
-        public virtual void OnStartServer() { }
-        public virtual void OnStartClient(NetworkClient client) { }
-        public virtual void OnStopHost() { }
-        public virtual void OnStopServer() { }
-        public virtual void OnStopClient() { }
     }
 }

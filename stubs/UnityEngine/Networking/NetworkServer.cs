@@ -30,9 +30,6 @@ namespace UnityEngine.Networking
 
     public class NetworkClient
     {
-        internal NetworkConnection connection;
-        internal bool isConnected;
-
         // Round-trip time in milliseconds; the local client of a host has none.
         public int GetRTT() { return 0; }
     }

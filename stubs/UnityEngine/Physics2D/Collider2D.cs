@@ -12,6 +12,7 @@ namespace UnityEngine
         [NonSerialized] internal Rigidbody2D body;
         [NonSerialized] internal Vector2 center;
         [NonSerialized] internal float size;
+        [NonSerialized] internal bool dynamic;
 
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
@@ -40,6 +41,7 @@ namespace UnityEngine
         {
             Vector3 s = transform.lossyScale;
             body = attachedRigidbody;
+            dynamic = body != null && body.bodyType == RigidbodyType2D.Dynamic;
             center = transform.position;
             size = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y));
             return this;

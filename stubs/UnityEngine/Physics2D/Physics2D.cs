@@ -34,7 +34,7 @@ namespace UnityEngine
         }
 
         static bool Meet(Collider2D a, Collider2D b) =>
-            a.body != b.body && (a.body != null && a.body.bodyType == RigidbodyType2D.Dynamic || b.body != null && b.body.bodyType == RigidbodyType2D.Dynamic);
+            (a.dynamic || b.dynamic) && !ReferenceEquals(a.body, b.body);
 
         public static void StepInternal()
         {
@@ -110,6 +110,8 @@ namespace UnityEngine
         internal static bool Touch(Collider2D a, Collider2D b, float slop, out Vector2 n, out float d)
         {
             Vector2 delta = b.center - a.center;
+            float reach = a.size + b.size + slop;
+            if (delta.sqrMagnitude >= reach * reach) { n = Vector2.zero; d = -slop; return false; }
             float m = delta.magnitude;
             n = m > 1e-6f ? delta / m : Vector2.right;
             d = a.size + b.size - m;

@@ -41,3 +41,31 @@ namespace UnityEngine.UI
 		}
 	}
 }
+
+namespace UnityEngine.UI
+{
+	// Stand-in for Unity's HorizontalLayoutGroup: lays its active children out in a row, left to
+	// right, centred on its own position, each sizeDelta.x wide plus spacing.
+	public class HorizontalLayoutGroup : UIBehaviour
+	{
+		public float spacing;
+
+		protected virtual void Update()
+		{
+			var children = new System.Collections.Generic.List<RectTransform>();
+			for (int i = 0; i < transform.childCount; i++)
+			{
+				var child = transform.GetChild(i) as RectTransform;
+				if (child != null && child.gameObject.activeSelf) children.Add(child);
+			}
+			float width = 0;
+			foreach (RectTransform child in children) width += child.sizeDelta.x + spacing;
+			float x = transform.position.x - (width - spacing) / 2;
+			foreach (RectTransform child in children)
+			{
+				child.position = new Vector3(x + child.sizeDelta.x / 2, transform.position.y);
+				x += child.sizeDelta.x + spacing;
+			}
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using Xunit;
+
+/// <summary>
+/// Jobs that no other issue tests, each run from the start on a script.
+/// </summary>
+public class JobTests
+{
+    private const string ToMainMenu = "point 0 Cancel\npress 0 Submit\npoint 0 Logo\npress 0 Submit\nwait 0.5\n";
+
+    [Fact]
+    public void GamepadCursorMovesByStickSubmitsUnderItAndHidesWhenUnplugged()
+    {
+        string output = HostRun.Run(ToMainMenu + "screen\nconnect 1\npoint 1 Controls\naxis 1 Navigate_Vertically 1\nwait 0.45\n"
+            + "axis 1 Navigate_Vertically 0\nscreen\npress 1 Submit\nwait 0.3\ndisconnect 1\nscreen\n");
+        string[] screens = output.Split("--- screen");
+        Assert.DoesNotContain("Cursor2", screens[1]);
+        Assert.Contains("Cursor2 [cursor at 960, 690]", screens[2]);
+        Assert.Contains("Skin1 [button]", screens[3]);
+        Assert.DoesNotContain("Cursor2", screens[3]);
+    }
+
+    [Fact]
+    public void SmallUIPartsShowVersionOpenTheWebPageAndPreviewTheArena()
+    {
+        string output = HostRun.Run(ToMainMenu + "screen\npoint 0 Credits\npress 0 Submit\nwait 0.3\npoint 0 WebPage\npress 0 Submit\n"
+            + "point 0 BackFromCredits\npress 0 Submit\nwait 0.3\npoint 0 Play\npress 0 Submit\nwait 0.3\npoint 0 Skin1\npress 0 Submit\n"
+            + "connect 1\npoint 1 Skin2\npress 1 Submit\npoint 0 ConfirmPlayers\npress 0 Submit\nwait 0.3\npoint 0 Railway\npress 0 Submit\nscreen\n");
+        Assert.Contains("VersionText \"v0.2.2\"", output);
+        Assert.Contains("OpenURL: http://127.0.0.1/credits", output);
+        Assert.Contains("SelectedArenaPreview \"RailwayPreview\"", output);
+    }
+}

@@ -1,0 +1,144 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// A local match started in-process on the start's scenes, as the arena selection starts it: the
+/// first players in play with their skins and teammates, one arena, then the countdown.
+/// </summary>
+internal static class LocalMatch
+{
+    public static PlayerController[] Start(int players, Action<PlayerInfo[]> setup = null)
+    {
+        Engine.Reset();
+        Assets.Register();
+        Scenes.Register();
+        SceneManager.LoadScene(Scenes.Boot);
+        Engine.RunFrame();
+        SceneManager.LoadScene(Scenes.MainMenu);
+        Engine.RunFrame();
+        var infos = Enumerable.Range(0, players).Select(CircleOfSumo.GetPlayerInfoAtIndex).ToArray();
+        foreach (var info in infos)
+        {
+            info.IsInPlay = true;
+        }
+
+        setup?.Invoke(infos);
+        CircleOfSumo.ArenasToPlay.Clear();
+        CircleOfSumo.ArenasToPlay.Add(Assets.ArenaDatabase.PlayableArenas[0]);
+        CircleOfSumo.Instance.LoadGame(false, players);
+        Engine.RunSeconds(2);
+        return UnityEngine.Object.FindObjectsOfType<PlayerController>().OrderBy(p => p.name).ToArray();
+    }
+
+    /// <summary>Puts the fighter far outside the ring, which the arena's bounds see.</summary>
+    public static void RingOut(PlayerController fighter)
+    {
+        fighter.GetComponent<Rigidbody2D>().position = new Vector2(20, 20);
+        Engine.RunSeconds(0.1f);
+    }
+}
+
+[Collection("Engine")]
+public class MatchTests
+{
+    private static int[] lastScores;
+
+    static MatchTests()
+    {
+        CircleOfSumo.RoundCompleted += (ended, winner, scores) => lastScores = (int[]) scores.Clone();
+    }
+
+    internal const string StartMatch = @"
+connect 1
+wait 0.5
+point 0 Cancel
+press 0 Submit
+point 0 Logo
+press 0 Submit
+wait 0.5
+point 0 Play
+press 0 Submit
+wait 0.3
+point 0 Skin1
+press 0 Submit
+point 1 Skin2
+press 1 Submit
+point 0 ConfirmPlayers
+press 0 Submit
+wait 0.3
+point 0 Dohyo
+press 0 Submit
+point 1 Dohyo
+press 1 Submit
+point 0 ConfirmArenas
+press 0 Submit
+";
+
+    [Fact]
+    public void CountdownShowsReadyThenGoThenLetsInputThrough()
+    {
+        string output = HostRun.Run(StartMatch + @"axis 0 Move_Horizontally 1
+wait 0.9
+screen
+wait 0.3
+screen
+wait 0.8
+axis 0 Move_Horizontally 0.5
+wait 0.5
+screen
+");
+        string[] screens = output.Split("--- screen");
+        Assert.Contains("CountdownText \"Ready\"", screens[1]);
+        Assert.Contains("CountdownText \"Go!\"", screens[2]);
+        Assert.DoesNotContain("CountdownText", screens[3]);
+        Assert.Equal(FighterTests.X(screens[1], 1), FighterTests.X(screens[2], 1));
+        Assert.True(FighterTests.X(screens[3], 1) > FighterTests.X(screens[2], 1));
+    }
+
+    /// <summary>Player 2 walks out of the ring in each round, so player 1 wins the match.</summary>
+    [Fact]
+    public void TwoPlayerMatchIsPlayedToItsEndAndBackToTheMainMenu()
+    {
+        string round = "axis 1 Move_Vertically -1\nwait 3.5\naxis 1 Move_Vertically 0\nwait 3.5\n";
+        string output = HostRun.Run(StartMatch + "wait 2\n" + round + round + round + "screen\npress 0 Submit\nwait 2\nscreen\n");
+        string[] screens = output.Split("--- screen");
+        Assert.Contains("MainMenuButton", screens[1]);
+        Assert.Contains("MainMenuCanvas", screens[2]);
+        Assert.DoesNotContain("fighter", screens[2]);
+    }
+
+    [Fact]
+    public void WinnerOnlyWhenOneTeamIsLeftAndTeammatesCountTogether()
+    {
+        var fighters = LocalMatch.Start(3, infos => infos[0].AddTeamMate(infos[1]));
+        lastScores = null;
+        LocalMatch.RingOut(fighters[0]);
+        Assert.Null(lastScores);
+        LocalMatch.RingOut(fighters[2]);
+        Assert.Equal(new[] { 1, 0 }, lastScores);
+    }
+
+    [Fact]
+    public void ScoresStartAtZeroWithEachMatch()
+    {
+        LocalMatch.RingOut(LocalMatch.Start(2)[1]);
+        Assert.Equal(new[] { 1, 0 }, lastScores);
+        LocalMatch.RingOut(LocalMatch.Start(2)[0]);
+        Assert.Equal(new[] { 0, 1 }, lastScores);
+    }
+
+    [Fact]
+    public void InputStaysOffUntilTheCountdownIsDone()
+    {
+        LocalMatch.Start(2);
+        CircleOfSumo.Instance.LoadNextArena();
+        Engine.RunSeconds(0.5f);
+        Assert.True(CircleOfSumo.IsGameInputDisabled);
+        Assert.True(GameUI.CountdownPanel.gameObject.activeSelf);
+        Engine.RunSeconds(1);
+        Assert.False(CircleOfSumo.IsGameInputDisabled);
+    }
+}
