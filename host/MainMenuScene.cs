@@ -9,6 +9,8 @@ using static Build;
 /// </summary>
 public static class MainMenuScene
 {
+    private static bool connectionPanelShown;
+
     public static void Build()
     {
         Transform canvas = Scenes.Canvas("MainMenuCanvas", 0, true);
@@ -44,7 +46,7 @@ public static class MainMenuScene
                 .Set("nameText", name).Set("characterSkin", skins[i]);
         }
 
-        var confirmPlayers = Button(playerSelection, "ConfirmPlayers", "Confirm", 1600, 100);
+        var confirmPlayers = Button(playerSelection, "ConfirmPlayers", "Confirm", 1600, 100).Set("isInteractive", false);
         var backFromPlayers = Button(playerSelection, "BackFromPlayers", "Back", 320, 100);
 
         Transform arenaSelection = Screen(root, "ArenaSelectionScreen");
@@ -55,7 +57,7 @@ public static class MainMenuScene
         preview.Set("previewImage", preview.gameObject.AddComponent<Image>());
         preview.gameObject.SetActive(false);
         arenaSelection.gameObject.AddComponent<UIArenaPreviewActivator>().Set("arenaPreview", preview);
-        var confirmArena = Button(arenaSelection, "ConfirmArenas", "Confirm", 1600, 100);
+        var confirmArena = Button(arenaSelection, "ConfirmArenas", "Confirm", 1600, 100).Set("isInteractive", false);
         var backFromArena = Button(arenaSelection, "BackFromArenas", "Back", 320, 100);
 
         Transform playerPanels = Screen(root, "PlayerPanels");
@@ -143,7 +145,7 @@ public static class MainMenuScene
     }
 
     /// <summary>
-    /// The connection panel, open when the main menu first loads, with the login panel inside it.
+    /// The connection panel, open only when the main menu first loads, with the login panel inside it.
     /// A full-screen backdrop keeps the cursors off the menu behind it.
     /// </summary>
     private static UIConnectionPanel BuildConnectionPanel(Transform canvas)
@@ -164,6 +166,8 @@ public static class MainMenuScene
             .Set("rememberUsernameToggle", Toggle(login, "RememberUsernameToggle", 1300, 420))
             .Set("showPasswordToggle", Toggle(login, "ShowPasswordToggle", 1300, 340))
             .Set("loginButton", NavigationButton(login, "LoginButton", "Log in", 960, 260));
+        panel.gameObject.SetActive(!connectionPanelShown);
+        connectionPanelShown = true;
         return connection;
     }
 

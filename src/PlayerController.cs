@@ -154,8 +154,8 @@ public class PlayerController : NetworkBehaviour
       return;
     }
 
-    // Checked before this step's inputs, since a run's impulse only shows in the velocity after the
-    // physics step.
+    // Checked before this step's inputs, so a run started in this step is not ended by the speed
+    // the body had before it.
     if (isRunning && body.velocity.magnitude < runEndSpeed)
     {
       isRunning = false;
@@ -196,7 +196,7 @@ public class PlayerController : NetworkBehaviour
   protected void OnCollisionEnter2D(Collision2D collision)
   {
     var other = collision.gameObject.GetComponent<PlayerController>();
-    if (false)
+    if (other != null && isCountermoving && other.isRunning)
     {
       other.body.velocity = -other.lastVelocity;
       body.velocity = lastVelocity;
@@ -291,7 +291,7 @@ public class PlayerController : NetworkBehaviour
     if (dodging)
     {
       mass = body.mass;
-      body.mass = mass;
+      body.mass = DodgingMass;
     }
     else
     {

@@ -57,7 +57,7 @@ public class CoreTests
     {
         string output = HostRun.Run(ToPlayerSelection + "point 0 Skin1\npress 0 Submit\nconnect 1\npoint 1 Skin2\npress 1 Submit\n"
             + "point 0 ConfirmPlayers\npress 0 Submit\nwait 1\npoint 0 Dohyo\npress 0 Submit\nscreen\n"
-            + "point 1 Railway\npress 1 Submit\npoint 0 ConfirmArenas\npress 0 Submit\nwait 0.1\nscreen\nwait 1\nscreen\nwait 2\n");
+            + "point 1 Railway\npress 1 Submit\npoint 0 ConfirmArenas\npress 0 Submit\nwait 0.1\nscreen\nwait 0.3\nscreen\nwait 2\n");
         string[] screens = output.Split("--- screen");
         Assert.Contains("PlayerArena1 \"DohyoPreview\"", screens[1]);
         Assert.Contains("ConfirmArenas [button, off]", screens[1]);

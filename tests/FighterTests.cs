@@ -13,16 +13,16 @@ public class FighterTests
         string output = HostRun.Run(MatchTests.StartMatch
             + "wait 1.8\nscreen\naxis 0 Move_Horizontally 1\nwait 0.5\naxis 0 Move_Horizontally 0\nwait 1\nscreen\n"
             + "hold 0 Charge\nwait 0.5\nrelease 0 Charge\nwait 0.1\nscreen\nwait 1\nscreen\n");
-        float[] x = output.Split("--- screen").Skip(1).Select(screen => X(screen, 1)).ToArray();
-        Assert.True(x[1] - x[0] > 0.5f);
-        Assert.True(Mathf.Abs(x[3] - x[2]) > 0.5f);
+        float[] distance = output.Split("--- screen").Skip(1).Select(Distance).ToArray();
+        Assert.True(distance[0] - distance[1] > 0.5f);
+        Assert.True(Mathf.Abs(distance[3] - distance[2]) > 0.5f);
     }
 
     [Fact]
     public void FighterPushedOutOfTheRingIsOut()
     {
         string output = HostRun.Run(MatchTests.StartMatch
-            + "wait 1.8\naxis 0 Move_Horizontally 1\naxis 0 Move_Vertically -1\nwait 4\nscreen\n");
+            + "wait 1.8\naxis 0 Move_Horizontally 1\naxis 0 Move_Vertically -1\nwait 3\nscreen\n");
         Assert.Matches(@"fighter Player2 \(.*\) out", output.Split("--- screen")[1]);
     }
 
@@ -93,6 +93,17 @@ public class FighterTests
         Assert.Equal(0, Walk(fighters[0]));
     }
 
+    [Fact]
+    public void FighterBackInTheRingIsRestoredButFightersOutOfPlayNeverAre()
+    {
+        var fighters = Start();
+        LocalMatch.RingOut(fighters[0]);
+        fighters[0].GetComponent<Rigidbody2D>().position = Vector2.zero;
+        Engine.RunSeconds(0.1f);
+        Assert.True(fighters[0].IsAlive);
+        Assert.False(fighters[2].IsAlive);
+    }
+
     /// <summary>A two-player match with the fighters placed one behind the other on a clear line.</summary>
     private static PlayerController[] Start(System.Action<PlayerInfo[]> setup = null)
     {
@@ -128,10 +139,19 @@ public class FighterTests
         return fighter.GetComponent<Rigidbody2D>().velocity;
     }
 
-    /// <summary>The x position printed for fighter N on a screen.</summary>
-    internal static float X(string screen, int number)
+    /// <summary>
+    /// The distance between the first two fighters printed on a screen, which a moving floor that
+    /// carries both leaves as it is.
+    /// </summary>
+    internal static float Distance(string screen)
     {
-        string line = screen.Split('\n').First(l => l.StartsWith("fighter Player" + number));
-        return float.Parse(line.Split('(', ',')[1], System.Globalization.CultureInfo.InvariantCulture);
+        var positions = screen.Split('\n').Where(line => line.StartsWith("fighter Player")).Take(2)
+            .Select(line => line.Split('(', ',', ')')).Select(p => new Vector2(Number(p[1]), Number(p[2]))).ToArray();
+        return Vector2.Distance(positions[0], positions[1]);
+    }
+
+    private static float Number(string text)
+    {
+        return float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
     }
 }

@@ -94,8 +94,8 @@ screen
         Assert.Contains("CountdownText \"Ready\"", screens[1]);
         Assert.Contains("CountdownText \"Go!\"", screens[2]);
         Assert.DoesNotContain("CountdownText", screens[3]);
-        Assert.Equal(FighterTests.X(screens[1], 1), FighterTests.X(screens[2], 1));
-        Assert.True(FighterTests.X(screens[3], 1) > FighterTests.X(screens[2], 1));
+        Assert.Equal(FighterTests.Distance(screens[1]), FighterTests.Distance(screens[2]), 2);
+        Assert.True(FighterTests.Distance(screens[2]) - FighterTests.Distance(screens[3]) > 0.2f);
     }
 
     /// <summary>Player 2 walks out of the ring in each round, so player 1 wins the match.</summary>

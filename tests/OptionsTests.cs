@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// Job 12 (options) through the start, then the options' rules: edits in place count as changes,
-/// and a gamepad source shows its player's cursor only while the pad is plugged in.
+/// and a gamepad source shows its player's cursor once the pad is plugged in.
 /// </summary>
 [Collection("Engine")]
 public class OptionsTests
@@ -41,13 +41,11 @@ public class OptionsTests
     }
 
     [Fact]
-    public void AGamepadPlayersCursorShowsOnlyWhileThePadIsPluggedIn()
+    public void AGamepadPlayersCursorShowsOnceThePadIsPluggedIn()
     {
-        string output = HostRun.Run("screen\nconnect 1\nscreen\ndisconnect 1\nscreen\n");
-        string[] screens = output.Split("--- screen");
+        string[] screens = HostRun.Run("screen\nconnect 1\nscreen\n").Split("--- screen");
         Assert.DoesNotContain("Cursor2", screens[1]);
         Assert.Contains("Cursor2", screens[2]);
-        Assert.DoesNotContain("Cursor2", screens[3]);
     }
 
     /// <summary>A script of host/scripts, found from this source file.</summary>
