@@ -121,6 +121,7 @@ public static class Animators
         foreach (string trigger in triggers)
         {
             var end = ScriptableObject.CreateInstance<AnimationEventSMB>();
+            end.State = trigger;
             end.Method = endEvent;
             controller.AddState(trigger, 2, end);
             controller.AddTransition("Idle", trigger, trigger);
@@ -180,10 +181,19 @@ public class ShowScreensSMB : StateMachineBehaviour
     }
 }
 
-/// <summary>Stands in for an animation event at the end of a clip: calls the named method.</summary>
+/// <summary>
+/// Stands in for a clip that plays once (logged, since it has no picture) and its animation event
+/// at the end, which calls the named method.
+/// </summary>
 public class AnimationEventSMB : StateMachineBehaviour
 {
+    public string State;
     public string Method;
+
+    public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        Debug.Log(animator.name + " plays " + this.State);
+    }
 
     public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {

@@ -106,6 +106,11 @@ public static class ArenaScenes
         fighter.AddComponent<RigidbodyMover>();
         fighter.AddComponent<Sensor>();
         var controller = fighter.AddComponent<PlayerController>();
+        var particles = Assets.Prefab("RingOutParticles").AddComponent<ParticleSystem>();
+        var main = particles.main;
+        main.duration = 1;
+        main.loop = false;
+        controller.Set("ringOutParticles", particles.gameObject.AddComponent<AutoDespawnParticles>().Set("particleSystem", particles));
 
         var trigger = Add<CircleCollider2D>("ArenaTrigger", fighter.transform);
         trigger.radius = 0.2f;
@@ -127,7 +132,7 @@ public static class ArenaScenes
     {
         var platform = MovingFloor(arena.transform, "Platform", 4.5f);
         var spawner = Spawner<ForwardMover>(arena.transform, "TrainSpawner", "Train", 1.0f, 20, true,
-            (-12, 0, -90), (12, 0, 90));
+            (-12, 0, -90), (0, -12, 0));
         var railway = arena.gameObject.AddComponent<RailwayArena>().Set("platform", platform.transform).Set("trainSpawner", spawner);
         Assets.SetBank(railway, "platformRotationSound", "Railway", "PlatformRotation");
         Assets.SetBank(railway, "trainWhistleSound", "Railway", "TrainWhistle");
@@ -220,7 +225,7 @@ public static class ArenaScenes
         ballAnimator.runtimeAnimatorController = Animators.Single("Roll");
         ball.gameObject.AddComponent<SoccerBall>().Set("rigidBody", ball).Set("animator", ballAnimator).Set("objectToRotate", ballSprite.transform);
 
-        Spawner<BallThrower>(arena.transform, "BallThrower", "ThrownBall", 0.3f, 3, false, (0, 7, -90));
+        Spawner<BallThrower>(arena.transform, "BallThrower", "ThrownBall", 0.3f, 15, false, (-9, 4, -10));
     }
 
     /// <summary>A floor that carries what stands on it, found by its sensor.</summary>

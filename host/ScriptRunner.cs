@@ -175,7 +175,16 @@ public class ScriptRunner
         foreach (var sprite in Object.FindObjectsOfType<SpriteRenderer>())
         {
             Vector3 p = sprite.transform.position;
-            screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "sprite {0} ({1:0.00}, {2:0.00})", sprite.name, p.x, p.y));
+            float angle = sprite.transform.rotation.eulerAngles.z;
+            screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "sprite {0} ({1:0.00}, {2:0.00}){3}", sprite.name, p.x, p.y,
+                Mathf.Abs(Mathf.DeltaAngle(0, angle)) < 0.5f ? string.Empty : string.Format(CultureInfo.InvariantCulture, " turned {0:0}", angle)));
+        }
+
+        foreach (var particles in Object.FindObjectsOfType<ParticleSystem>())
+        {
+            Vector3 p = particles.transform.position;
+            screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "particles {0} ({1:0.00}, {2:0.00}){3}",
+                particles.name, p.x, p.y, particles.isEmitting ? " emitting" : string.Empty));
         }
 
         foreach (var player in Object.FindObjectsOfType<PlayerController>().OrderBy(p => p.name))

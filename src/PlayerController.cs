@@ -30,6 +30,12 @@ public class PlayerController : NetworkBehaviour
   /// </summary>
   public PlayerDeathAnimation DeathAnimation;
 
+  /// <summary>
+  ///   Shown where the fighter goes out, from the shared pool that the particles despawn back to.
+  /// </summary>
+  [SerializeField]
+  private AutoDespawnParticles ringOutParticles;
+
   private Rigidbody2D body;
   private Animator animator;
   private Sensor sensor;
@@ -93,6 +99,13 @@ public class PlayerController : NetworkBehaviour
         isCharging = false;
         animator.SetBool("IsCharging", false);
         animator.SetTrigger(DeathAnimation.ToString());
+        if (ringOutParticles != null)
+        {
+          var pool = GamePools.GetPoolsCollection("Pool", true).GetPrefabPool(ringOutParticles);
+          var particles = pool.Spawn();
+          particles.Initialise(pool);
+          particles.transform.position = transform.position;
+        }
       }
     }
   }

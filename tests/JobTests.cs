@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Xunit;
 
 /// <summary>
@@ -17,6 +19,27 @@ public class JobTests
         Assert.Contains("Cursor2 [cursor at 960, 690]", screens[2]);
         Assert.Contains("Skin1 [button]", screens[3]);
         Assert.DoesNotContain("Cursor2", screens[3]);
+    }
+
+    [Fact]
+    public void ArenaTourRunsEveryArenaBehaviour()
+    {
+        string output = HostRun.Run(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "scripts", "arenas.txt")));
+        string[] screens = output.Split("--- screen");
+        Assert.Contains("Script ended", output);
+        Assert.Contains(screens, s => s.Contains("Train(Clone)") && s.Contains("Platform"));
+        Assert.Contains("Carousel plays", output);
+        Assert.Contains("Lantern plays", output);
+        Assert.Matches(@"Horse1 \([^)]*\) turned", output);
+        Assert.Contains(screens, s => s.Contains("SlidingFloor") && !s.Contains("Player3 (2.00, 0.00)"));
+        Assert.Contains("sprite Bird (6.00, 4.00)", output);
+        Assert.Contains("ThrownBall(Clone)", output);
+        Assert.Matches(@"BallSprite \([^)]*\) turned", output);
+        Assert.Contains("Butterfly1", output);
+        Assert.Contains("Sparkle(Clone)", output);
+        int ringOut = Array.FindIndex(screens, s => s.Contains("particles RingOutParticles(Clone)"));
+        Assert.True(ringOut > 0);
+        Assert.DoesNotContain("RingOutParticles", screens[ringOut + 1]);
     }
 
     [Fact]
