@@ -64,12 +64,6 @@ public class PlayerInfo
         return teamMates[index];
     }
 
-    public void AddTeamMate(PlayerInfo teamMate)
-    {
-        teamMates.Add(teamMate);
-        OnModified();
-    }
-
     /// <summary>
     /// The input player IDs of the whole team: this slot's first, then its teammates'.
     /// </summary>

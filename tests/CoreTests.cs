@@ -84,7 +84,7 @@ public class CoreTests
     public void TeammatesMakeOneTeam()
     {
         List<PlayerInfo> slots = Roster(true, true, false, true);
-        slots[0].AddTeamMate(slots[1]);
+        TeamMates.Add(slots[0], slots[1]);
         PlayerTeam[] teams = null;
         System.Action<PlayerTeam[]> onCreated = created => teams = created;
         CircleOfSumo.PlayerTeamsCreated += onCreated;

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using System.Diagnostics;
 using System.IO;
 using Xunit;
@@ -38,5 +40,18 @@ public static class HostRun
             Assert.True(process.WaitForExit(180000), "host did not end");
             return output + error.Result;
         }
+    }
+}
+
+/// <summary>
+/// Nothing in the game makes teammates yet, so tests that need a team set the slot's list as saved
+/// data would.
+/// </summary>
+public static class TeamMates
+{
+    public static void Add(PlayerInfo slot, PlayerInfo teamMate)
+    {
+        var teamMates = (List<PlayerInfo>) typeof(PlayerInfo).GetField("teamMates", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slot);
+        teamMates.Add(teamMate);
     }
 }

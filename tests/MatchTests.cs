@@ -113,7 +113,7 @@ screen
     [Fact]
     public void WinnerOnlyWhenOneTeamIsLeftAndTeammatesCountTogether()
     {
-        var fighters = LocalMatch.Start(3, infos => infos[0].AddTeamMate(infos[1]));
+        var fighters = LocalMatch.Start(3, infos => TeamMates.Add(infos[0], infos[1]));
         lastScores = null;
         LocalMatch.RingOut(fighters[0]);
         Assert.Null(lastScores);
