@@ -54,8 +54,6 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine); }
-        public void StopAllCoroutines() { Coroutines.Stop(this, null); }
     }
 
     public class ScriptableObject : Object

@@ -34,7 +34,6 @@ namespace UnityEngine
 
         public static string LayerToName(int layer) { return names.TryGetValue(layer, out string name) ? name : ""; }
         public static int NameToLayer(string layerName) { return names.Where(n => n.Value == layerName).Select(n => n.Key).DefaultIfEmpty(-1).First(); }
-        public static int GetMask(params string[] layerNames) { return layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (mask, l) => mask | 1 << l); }
 
         internal static void Reset()
         {

@@ -50,7 +50,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {

@@ -37,12 +37,6 @@ namespace UnityEngine
             Rect v = View;
             return new Vector3(v.x + p.x / Screen.width * v.width, v.y + p.y / Screen.height * v.height, transform.position.z + p.z);
         }
-
-        public Vector3 WorldToScreenPoint(Vector3 p)
-        {
-            Rect v = View;
-            return new Vector3((p.x - v.x) / v.width * Screen.width, (p.y - v.y) / v.height * Screen.height, p.z - transform.position.z);
-        }
     }
 
     public static class Screen

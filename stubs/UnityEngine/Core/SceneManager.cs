@@ -29,14 +29,7 @@ namespace UnityEngine.SceneManagement
         public string name { get { return data?.name; } }
         public string path { get { return data?.path; } }
         public int buildIndex { get { return data?.buildIndex ?? -1; } }
-        public bool isLoaded { get { return data != null && data.loaded; } }
         public bool IsValid() { return data != null && data != SceneManager.prefabs; }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            SceneData d = data;
-            return Engine.roots.Where(t => t.gameObject.home == d).Select(t => t.gameObject).ToArray();
-        }
 
         public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
         public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
@@ -63,7 +56,6 @@ namespace UnityEngine.SceneManagement
             registered.Add(new SceneData { path = path, name = Path.GetFileNameWithoutExtension(path), buildIndex = registered.Count, build = build });
         }
 
-        public static Scene GetActiveScene() { return new Scene(active); }
 
         public static void LoadScene(string sceneName)
         {

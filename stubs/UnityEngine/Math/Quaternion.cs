@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Quaternion: rotations with Unity's Euler convention (Z, then X,
-// then Y, degrees), composition, vector rotation, Inverse, Slerp and RotateTowards.
+// then Y, degrees), composition, vector rotation, Inverse and RotateTowards.
 using System;
 using System.Globalization;
 
@@ -44,7 +44,6 @@ namespace UnityEngine
             float d = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f);
             return d > 0.999999f ? 0f : Mathf.Acos(d) * 2f * Mathf.Rad2Deg;
         }
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             float d = Dot(a, b);

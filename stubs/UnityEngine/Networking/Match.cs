@@ -10,6 +10,5 @@ namespace UnityEngine.Networking.Match
 {
     public class MatchInfo
     {
-        public Types.NetworkID networkId = Types.NetworkID.Invalid;
     }
 }
