@@ -19,15 +19,19 @@ public static class Program
         }
 
         TextReader script = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
+        Start();
+        new ScriptRunner(Console.Out).Run(script);
+        return 0;
+    }
+
+    /// <summary>Registers the assets and scenes, then loads the boot scene and the main menu.</summary>
+    public static void Start()
+    {
         Assets.Register();
         Scenes.Register();
-
         SceneManager.LoadScene(Scenes.Boot);
         Engine.RunFrame();
         SceneManager.LoadScene(Scenes.MainMenu);
         Engine.RunFrame();
-
-        new ScriptRunner(Console.Out).Run(script);
-        return 0;
     }
 }

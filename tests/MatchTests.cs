@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
@@ -13,12 +12,7 @@ internal static class LocalMatch
     public static PlayerController[] Start(int players, Action<PlayerInfo[]> setup = null)
     {
         Engine.Reset();
-        Assets.Register();
-        Scenes.Register();
-        SceneManager.LoadScene(Scenes.Boot);
-        Engine.RunFrame();
-        SceneManager.LoadScene(Scenes.MainMenu);
-        Engine.RunFrame();
+        Program.Start();
         var infos = Enumerable.Range(0, players).Select(CircleOfSumo.GetPlayerInfoAtIndex).ToArray();
         foreach (var info in infos)
         {
