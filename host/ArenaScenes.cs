@@ -118,8 +118,10 @@ public static class ArenaScenes
         trigger.gameObject.layer = 8;
         trigger.gameObject.AddComponent<PlayerArenaTrigger>().Set("playerController", controller);
 
+        fighter.AddComponent<AudioLayerObject>().AudioLayer = new AudioLayer(1);
         var collisionSound = fighter.AddComponent<AudioEmitterOnCollision2D>();
         collisionSound.CollisionEvent = CollisionEvent.OnCollisionEnter;
+        collisionSound.AudioLayerMask.AddLayer(1);
         Assets.SetBank(collisionSound, "AudioBankField", "Collision", "Bump");
         return fighter;
     }

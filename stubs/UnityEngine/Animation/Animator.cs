@@ -1,12 +1,13 @@
-// Stand-in for Unity's UnityEngine.Animator (Mecanim): parameters, speed, Play, the state
-// behaviours, and one step per frame that runs the controller's states and transitions and sends
-// the behaviours' enter/update/exit callbacks. Clips are not animated; a state only has a length.
+// Stand-in for Unity's UnityEngine.Animator (Mecanim): trigger and bool parameters, speed, Play,
+// the state behaviours, and one step per frame that runs the controller's states and transitions
+// and sends the behaviours' enter/update/exit callbacks. Clips are not animated; a state only has
+// a length.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { Normal, UnscaledTime = 2 }
 
     public class Animator : Behaviour
     {
@@ -16,16 +17,22 @@ namespace UnityEngine
 
         [NonSerialized] private AnimatorController bound;
         [NonSerialized] private Dictionary<AnimatorController.State, StateMachineBehaviour[]> behaviours;
-        [NonSerialized] private Dictionary<int, float> parameters = new Dictionary<int, float>();
+        [NonSerialized] private Dictionary<int, bool> parameters = new Dictionary<int, bool>();
         [NonSerialized] private AnimatorController.State current, pending;
-        [NonSerialized] private float time, pendingTime;
+        [NonSerialized] private float time;
 
         public float speed { get { return animatorSpeed; } set { animatorSpeed = value; } }
 
+        // A new controller starts from its default state with cleared parameters.
         public RuntimeAnimatorController runtimeAnimatorController
         {
             get { return controller; }
-            set { controller = value; Rebind(); }
+            set
+            {
+                controller = value;
+                bound = null;
+                parameters.Clear();
+            }
         }
 
         // Unity's hash is a CRC32 of the name.
@@ -41,44 +48,23 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-        public void SetTrigger(int id) { parameters[id] = 1f; }
-        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-        public void ResetTrigger(int id) { parameters[id] = 0f; }
+        public void SetTrigger(int id) { parameters[id] = true; }
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
-        public void SetBool(int id, bool value) { parameters[id] = value ? 1f : 0f; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-        public bool GetBool(int id) { return GetFloat(id) != 0f; }
-        public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
-        public void SetFloat(int id, float value) { parameters[id] = value; }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-        public float GetFloat(int id) { float v; parameters.TryGetValue(id, out v); return v; }
-        public void SetInteger(string name, int value) { SetFloat(StringToHash(name), value); }
-        public void SetInteger(int id, int value) { SetFloat(id, value); }
-        public int GetInteger(string name) { return (int)GetFloat(StringToHash(name)); }
-        public int GetInteger(int id) { return (int)GetFloat(id); }
+        public void SetBool(int id, bool value) { parameters[id] = value; }
 
-        // Takes effect at the next step, like Unity's; -Infinity starts the state from the beginning.
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        private bool GetBool(string name)
         {
-            Play(StringToHash(stateName), layer, normalizedTime);
+            bool value;
+            parameters.TryGetValue(StringToHash(name), out value);
+            return value;
         }
 
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        // Takes effect at the next step, like Unity's; the state starts from its beginning.
+        public void Play(string stateName)
         {
             if (!Bind()) return;
-            var state = bound.Find(stateNameHash);
-            if (state == null)
-            {
-                Debug.LogWarning("Animator.GotoState: State could not be found");
-                return;
-            }
-            pending = state;
-            pendingTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * state.Length;
-        }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            return Bind() ? Info() : default(AnimatorStateInfo);
+            pending = bound.States.Find(s => s.Name == stateName);
+            if (pending == null) Debug.LogWarning("Animator.GotoState: State could not be found");
         }
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour
@@ -90,20 +76,10 @@ namespace UnityEngine
             return null;
         }
 
-        // A new controller starts from its default state with cleared parameters.
-        private void Rebind()
-        {
-            bound = null;
-            current = pending = null;
-            parameters.Clear();
-        }
-
         // Clones the controller's behaviours for this animator the first time the controller is used.
         private bool Bind()
         {
-            var c = controller;
-            while (c is AnimatorOverrideController) c = ((AnimatorOverrideController)c).runtimeAnimatorController;
-            var ac = c as AnimatorController;
+            var ac = controller as AnimatorController;
             if (ac == null || ac.States.Count == 0) return false;
             if (!ReferenceEquals(ac, bound))
             {
@@ -116,28 +92,21 @@ namespace UnityEngine
             return true;
         }
 
-        private AnimatorStateInfo Info()
-        {
-            return current == null ? new AnimatorStateInfo(bound.States[0], 0f, speed) : new AnimatorStateInfo(current, time, speed);
-        }
-
-        private void Enter(AnimatorController.State state, float startTime)
+        private void Enter(AnimatorController.State state)
         {
             if (current != null)
             {
-                var exitInfo = Info();
-                foreach (var b in behaviours[current]) b.OnStateExit(this, exitInfo, 0);
+                foreach (var b in behaviours[current]) b.OnStateExit(this, new AnimatorStateInfo(), 0);
             }
             current = state;
-            time = startTime;
-            var info = Info();
-            foreach (var b in behaviours[current]) b.OnStateEnter(this, info, 0);
+            time = 0f;
+            foreach (var b in behaviours[current]) b.OnStateEnter(this, new AnimatorStateInfo(), 0);
         }
 
         // Any-state transitions first, then the current state's, in the order they were added.
         private AnimatorController.State NextState()
         {
-            float normalizedTime = Info().normalizedTime;
+            float normalizedTime = current.Length > 0 ? time / current.Length : 1f;
             for (int pass = 0; pass < 2; pass++)
             {
                 foreach (var t in bound.Transitions)
@@ -147,7 +116,7 @@ namespace UnityEngine
                     if (t.Trigger != null && !GetBool(t.Trigger)) continue;
                     if (t.BoolName != null && GetBool(t.BoolName) != t.BoolValue) continue;
                     if (t.ExitTime >= 0 && normalizedTime < t.ExitTime) continue;
-                    if (t.Trigger != null) ResetTrigger(t.Trigger);
+                    if (t.Trigger != null) parameters[StringToHash(t.Trigger)] = false;
                     return bound.States.Find(s => s.Name == t.To);
                 }
             }
@@ -162,20 +131,18 @@ namespace UnityEngine
                 if (pending != null || current == null)
                 {
                     var state = pending ?? bound.States[0];
-                    float startTime = pending != null ? pendingTime : 0f;
                     pending = null;
-                    Enter(state, startTime);
+                    Enter(state);
                     return;
                 }
                 time += (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
                 var next = NextState();
                 if (next != null)
                 {
-                    Enter(next, 0f);
+                    Enter(next);
                     return;
                 }
-                var info = Info();
-                foreach (var b in behaviours[current]) b.OnStateUpdate(this, info, 0);
+                foreach (var b in behaviours[current]) b.OnStateUpdate(this, new AnimatorStateInfo(), 0);
             }
             catch (Exception e)
             {

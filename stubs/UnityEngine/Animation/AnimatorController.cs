@@ -9,13 +9,9 @@ namespace UnityEngine
     {
     }
 
-    // Swaps clips only, which the stand-in does not play: it runs its base controller's states.
+    // Only named as a field type; the project makes none.
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
-        public RuntimeAnimatorController runtimeAnimatorController;
-
-        public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
     }
 
     public class AnimatorController : RuntimeAnimatorController
@@ -23,7 +19,6 @@ namespace UnityEngine
         internal class State
         {
             public string Name;
-            public int ShortHash, FullHash;
             public float Length;
             public StateMachineBehaviour[] Behaviours;
         }
@@ -43,19 +38,13 @@ namespace UnityEngine
         // The first state added is the default state.
         public void AddState(string name, float length, params StateMachineBehaviour[] behaviours)
         {
-            States.Add(new State { Name = name, Length = length, Behaviours = behaviours,
-                ShortHash = Animator.StringToHash(name), FullHash = Animator.StringToHash("Base Layer." + name) });
+            States.Add(new State { Name = name, Length = length, Behaviours = behaviours });
         }
 
         // from null = any state; exitTime >= 0 waits until the state's normalized time reaches it.
         public void AddTransition(string from, string to, string trigger = null, string boolName = null, bool boolValue = true, float exitTime = -1)
         {
             Transitions.Add(new Transition { From = from, To = to, Trigger = trigger, BoolName = boolName, BoolValue = boolValue, ExitTime = exitTime });
-        }
-
-        internal State Find(int hash)
-        {
-            return States.Find(s => s.ShortHash == hash || s.FullHash == hash);
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.StateMachineBehaviour and AnimatorStateInfo (Mecanim): the
-// callbacks an Animator sends to the behaviours of its states, and the state data it passes.
+// callbacks an Animator sends to the behaviours of its states, and the state data it passes
+// (nothing in the project reads it, so it holds none).
 namespace UnityEngine
 {
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -14,29 +15,5 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        private int shortHash, fullHash;
-        private float time, stateLength, stateSpeed;
-
-        internal AnimatorStateInfo(AnimatorController.State state, float time, float speed)
-        {
-            shortHash = state.ShortHash;
-            fullHash = state.FullHash;
-            stateLength = state.Length;
-            this.time = time;
-            stateSpeed = speed;
-        }
-
-        public int shortNameHash { get { return shortHash; } }
-        public int fullPathHash { get { return fullHash; } }
-        public float length { get { return stateLength; } }
-        public float speed { get { return stateSpeed; } }
-        // Whole loops plus the fraction of the current one, as Unity reports it.
-        public float normalizedTime { get { return stateLength > 0 ? time / stateLength : 1f; } }
-
-        public bool IsName(string name)
-        {
-            int hash = Animator.StringToHash(name);
-            return hash == shortHash || hash == fullHash;
-        }
     }
 }

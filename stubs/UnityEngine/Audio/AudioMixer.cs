@@ -16,7 +16,6 @@ namespace UnityEngine.Audio
 
     public class AudioMixerGroup : Object
     {
-        public AudioMixer audioMixer;
     }
 
     public class AudioMixerSnapshot : Object

@@ -36,19 +36,9 @@ namespace UnityEngine
         [NonSerialized] private bool playing, paused;
         [NonSerialized] private float position;
 
-        public bool isPlaying { get { return playing && !paused; } }
+        public float time { get { return position; } }
 
-        public float time
-        {
-            get { return position; }
-            set { position = clip != null ? Mathf.Clamp(value, 0f, clip.length) : 0f; }
-        }
-
-        public int timeSamples
-        {
-            get { return clip != null ? Mathf.Min(Mathf.FloorToInt(position * clip.frequency), clip.samples) : 0; }
-            set { time = clip != null ? (float)value / clip.frequency : 0f; }
-        }
+        public int timeSamples { get { return clip != null ? Mathf.Min(Mathf.FloorToInt(position * clip.frequency), clip.samples) : 0; } }
 
         public void Play()
         {
@@ -70,7 +60,7 @@ namespace UnityEngine
 
         private void Step()
         {
-            if (!isPlaying) return;
+            if (!playing || paused) return;
             position += Time.unscaledDeltaTime * pitch;
             if (position < clip.length) return;
             if (loop) position %= clip.length;
