@@ -146,26 +146,25 @@ public static class MainMenuScene
 
     /// <summary>
     /// The connection panel, open only when the main menu first loads, with the login panel inside it.
-    /// A full-screen backdrop keeps the cursors off the menu behind it.
     /// </summary>
     private static UIConnectionPanel BuildConnectionPanel(Transform canvas)
     {
-        Transform panel = Image(canvas, "ConnectionPanel", 960, 540, 1920, 1080, true).transform;
-        var message = Rect("ConnectingMessage", panel, 960, 800, 600, 60).gameObject.AddComponent<Text>();
+        Transform panel = Rect("ConnectionPanel", canvas, 960, 540, 1920, 1080);
+        var message = Rect("ConnectingMessage", panel, 960, 1000, 600, 60).gameObject.AddComponent<Text>();
         var connection = panel.gameObject.AddComponent<UIConnectionPanel>().Set("connectingMessage", message)
-            .Set("goOnlineButton", NavigationButton(panel, "GoOnline", "Go online", 960, 650))
-            .Set("cancelButton", NavigationButton(panel, "Cancel", "Cancel", 960, 150))
-            .Set("loginPlayer1Button", NavigationButton(panel, "LoginP1", "Log in P1", 760, 550))
-            .Set("loginPlayer2Button", NavigationButton(panel, "LoginP2", "Log in P2", 1160, 550));
+            .Set("goOnlineButton", NavigationButton(panel, "GoOnline", "Go online", 960, 900))
+            .Set("cancelButton", NavigationButton(panel, "Cancel", "Cancel", 1600, 100))
+            .Set("loginPlayer1Button", NavigationButton(panel, "LoginP1", "Log in P1", 560, 800))
+            .Set("loginPlayer2Button", NavigationButton(panel, "LoginP2", "Log in P2", 1360, 800));
 
-        Transform login = Rect("LoginPanel", panel, 960, 350, 800, 300);
-        var username = InputField(login, "UsernameInputField", 960, 420);
-        var password = InputField(login, "PasswordInputField", 960, 340);
+        Transform login = Rect("LoginPanel", panel, 960, 250, 800, 300);
+        var username = InputField(login, "UsernameInputField", 960, 330);
+        var password = InputField(login, "PasswordInputField", 960, 250);
         password.contentType = TMP_InputField.ContentType.Password;
         login.gameObject.AddComponent<UILoginPanel>().Set("usernameInputField", username).Set("passwordInputField", password)
-            .Set("rememberUsernameToggle", Toggle(login, "RememberUsernameToggle", 1300, 420))
-            .Set("showPasswordToggle", Toggle(login, "ShowPasswordToggle", 1300, 340))
-            .Set("loginButton", NavigationButton(login, "LoginButton", "Log in", 960, 260));
+            .Set("rememberUsernameToggle", Toggle(login, "RememberUsernameToggle", 1300, 330))
+            .Set("showPasswordToggle", Toggle(login, "ShowPasswordToggle", 1300, 250))
+            .Set("loginButton", NavigationButton(login, "LoginButton", "Log in", 960, 160));
         panel.gameObject.SetActive(!connectionPanelShown);
         connectionPanelShown = true;
         return connection;
