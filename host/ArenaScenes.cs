@@ -79,6 +79,7 @@ public static class ArenaScenes
         Label(pause, "PauseTitle", "Paused", 960, 750);
         menu.Set("animator", animator).Set("resumeButton", Button(pause, "Resume", "Resume", 960, 550))
             .Set("mainMenuButton", Button(pause, "MainMenu", "Main menu", 960, 400));
+        Scenes.Cursors(canvas);
         return arena;
     }
 

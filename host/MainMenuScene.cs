@@ -91,6 +91,7 @@ public static class MainMenuScene
 
         var ping = Label(canvas, "Ping", string.Empty, 1800, 1040);
         ping.gameObject.AddComponent<UIPing>().Set("text", ping);
+        Scenes.Cursors(canvas);
     }
 
     private static Transform Screen(Transform parent, string name)

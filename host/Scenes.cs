@@ -38,7 +38,7 @@ public static class Scenes
 
     /// <summary>
     /// The persistent objects: game controller, network manager, GameUI (canvas, stage cover,
-    /// countdown panel, cursors), event system, selection manager, music and camera.
+    /// countdown panel), event system, selection manager, music and camera.
     /// </summary>
     private static void BuildBoot()
     {
@@ -66,13 +66,6 @@ public static class Scenes
         countdown.gameObject.SetActive(false);
         gameUI.Set("canvas", canvas.GetComponent<Canvas>()).Set("stageCover", StageCover(canvas, "StageCover"))
             .Set("countdownPanel", countdown.GetComponent<UICountdownPanel>());
-        for (int i = 0; i < PlayerInputSource.PlayersCount; i++)
-        {
-            var cursor = Image(canvas, "Cursor" + (i + 1), 860 + 60 * i, 200, 40, 40).gameObject.AddComponent<UICursor>();
-            cursor.Set("inputPlayerID", i).Set("stamp", Image(canvas, "Stamp" + (i + 1), 0, 0, 20, 20));
-            cursor.MovementSpeed = 1200;
-        }
-
         var eventSystem = Add<EventSystem>("EventSystem");
         eventSystem.gameObject.AddComponent<StandaloneInputModule>();
         var selection = Add<UISelectionManager>("SelectionManager");
@@ -94,6 +87,21 @@ public static class Scenes
         var panel = Rect("EndMatchPanel", canvas, 960, 540, 800, 600);
         Label(panel, "EndMatchText", "Match over", 960, 700);
         panel.gameObject.AddComponent<UIEndMatchPanel>().Set("goToMainMenuButton", NavigationButton(panel, "MainMenuButton", "Main menu", 960, 400));
+        Cursors(canvas);
+    }
+
+    /// <summary>
+    /// The four players' cursors, in every scene that has a UI: each scene's cursors show or hide
+    /// themselves on Start by the game state (hidden in a match until the pause menu opens).
+    /// </summary>
+    public static void Cursors(Transform canvas)
+    {
+        for (int i = 0; i < PlayerInputSource.PlayersCount; i++)
+        {
+            var cursor = Image(canvas, "Cursor" + (i + 1), 860 + 60 * i, 200, 40, 40).gameObject.AddComponent<UICursor>();
+            cursor.Set("inputPlayerID", i).Set("stamp", Image(canvas, "Stamp" + (i + 1), 0, 0, 20, 20));
+            cursor.MovementSpeed = 1200;
+        }
     }
 
     /// <summary>A screen-space canvas; the main menu's also keeps its aspect ratio.</summary>

@@ -43,6 +43,20 @@ public class JobTests
     }
 
     [Fact]
+    public void PauseMenuPausesResumesAndLeavesForTheMainMenu()
+    {
+        string output = HostRun.Run(MatchTests.StartMatch + "wait 2\npress 0 Menu\nwait 0.3\nscreen\naxis 0 Move_Horizontally 1\nwait 0.5\nscreen\n"
+            + "point 0 Resume\npress 0 Submit\nwait 0.5\nscreen\npress 0 Menu\nwait 0.3\npoint 0 MainMenu\npress 0 Submit\nwait 2\nscreen\n");
+        string[] screens = output.Split("--- screen");
+        Assert.Contains("PauseTitle \"Paused\"", screens[1]);
+        Assert.Contains("fighter Player1 (-2.00, -0.00)", screens[2]);
+        Assert.DoesNotContain("PauseTitle", screens[3]);
+        Assert.DoesNotContain("fighter Player1 (-2.00, -0.00)", screens[3]);
+        Assert.Contains("Cursor1", screens[4]);
+        Assert.DoesNotContain("fighter", screens[4]);
+    }
+
+    [Fact]
     public void SmallUIPartsShowVersionOpenTheWebPageAndPreviewTheArena()
     {
         string output = HostRun.Run(ToMainMenu + "screen\npoint 0 Credits\npress 0 Submit\nwait 0.3\npoint 0 WebPage\npress 0 Submit\n"
