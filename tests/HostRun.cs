@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Diagnostics;
 using System.IO;
 using Xunit;
@@ -14,6 +15,12 @@ using Xunit;
 /// </summary>
 public static class HostRun
 {
+    /// <summary>A script of host/scripts, found from this source file.</summary>
+    public static string Script(string name, [CallerFilePath] string testFile = "")
+    {
+        return File.ReadAllText(Path.Combine(Path.GetDirectoryName(testFile), "..", "host", "scripts", name));
+    }
+
     public static string Run(string script, params (string Name, string Value)[] environment)
     {
         string hostDll = Path.Combine(AppContext.BaseDirectory, "Host.dll");

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Xunit;
 
 /// <summary>
@@ -12,19 +11,18 @@ public class JobTests
     [Fact]
     public void GamepadCursorMovesByStickSubmitsUnderItAndHidesWhenUnplugged()
     {
-        string output = HostRun.Run(ToMainMenu + "screen\nconnect 1\npoint 1 Controls\naxis 1 Navigate_Vertically 1\nwait 0.45\n"
+        string output = HostRun.Run(ToMainMenu + "connect 1\npoint 1 Controls\naxis 1 Navigate_Vertically 1\nwait 0.45\n"
             + "axis 1 Navigate_Vertically 0\nscreen\npress 1 Submit\nwait 0.3\ndisconnect 1\nscreen\n");
         string[] screens = output.Split("--- screen");
-        Assert.DoesNotContain("Cursor2", screens[1]);
-        Assert.Contains("Cursor2 [cursor at 960, 690]", screens[2]);
-        Assert.Contains("Skin1 [button]", screens[3]);
-        Assert.DoesNotContain("Cursor2", screens[3]);
+        Assert.Contains("Cursor2 [cursor at 960, 690]", screens[1]);
+        Assert.Contains("Skin1 [button]", screens[2]);
+        Assert.DoesNotContain("Cursor2", screens[2]);
     }
 
     [Fact]
     public void ArenaTourRunsEveryArenaBehaviour()
     {
-        string output = HostRun.Run(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "scripts", "arenas.txt")));
+        string output = HostRun.Run(HostRun.Script("arenas.txt"));
         string[] screens = output.Split("--- screen");
         Assert.Contains("Script ended", output);
         Assert.Contains(screens, s => s.Contains("Train(Clone)") && s.Contains("Platform"));

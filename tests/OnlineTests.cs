@@ -14,7 +14,7 @@ public class OnlineTests
     [Fact]
     public void GoingOnlineRegistersAndLogsP1InAndClosesThePanel()
     {
-        string[] screens = HostRun.Run(OptionsTests.Script("online.txt")).Split("--- screen");
+        string[] screens = HostRun.Run(HostRun.Script("online.txt")).Split("--- screen");
         Assert.Contains("LoginP1 [button]", screens[2]);
         Assert.Contains("Authentication: logged in as P1", screens[2]);
         Assert.DoesNotContain("Cancel", screens[3]);

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Runtime.CompilerServices;
 using Rewired;
 using UnityEngine;
 using Xunit;
@@ -15,7 +14,7 @@ public class OptionsTests
     public void LanguageCyclesAndTheInputSourceIsKeptAcrossStarts()
     {
         var prefs = ("SUMO_PREFS", Path.GetTempFileName());
-        string[] screens = HostRun.Run(Script("options.txt"), prefs).Split("--- screen");
+        string[] screens = HostRun.Run(HostRun.Script("options.txt"), prefs).Split("--- screen");
         Assert.Contains("Language \"Spanish\"", screens[2]);
         Assert.Contains("Language \"French\"", screens[3]);
         Assert.Contains("InputIcon1 \"MouseAndKeyboard\"", screens[4]);
@@ -46,11 +45,5 @@ public class OptionsTests
         string[] screens = HostRun.Run("screen\nconnect 1\nscreen\n").Split("--- screen");
         Assert.DoesNotContain("Cursor2", screens[1]);
         Assert.Contains("Cursor2", screens[2]);
-    }
-
-    /// <summary>A script of host/scripts, found from this source file.</summary>
-    public static string Script(string name, [CallerFilePath] string testFile = "")
-    {
-        return File.ReadAllText(Path.Combine(Path.GetDirectoryName(testFile), "..", "host", "scripts", name));
     }
 }
