@@ -13,9 +13,6 @@ using Xunit;
 [Collection("Engine")]
 public class CoreTests
 {
-    private const string ToMainScreen = "point 0 Cancel\npress 0 Submit\npoint 0 Logo\npress 0 Submit\nwait 1\n";
-    private const string ToPlayerSelection = ToMainScreen + "point 0 Play\npress 0 Submit\nwait 1\n";
-
     [Fact]
     public void StartBringsUpTheMainMenuWithTheConnectionPanel()
     {
@@ -28,7 +25,7 @@ public class CoreTests
     [Fact]
     public void MainMenuScreensOpenAndCloseAndQuitEnds()
     {
-        string output = HostRun.Run(ToMainScreen + "point 0 Controls\npress 0 Submit\nwait 1\nscreen\n"
+        string output = HostRun.Run(HostRun.ToMainMenu + "point 0 Controls\npress 0 Submit\nwait 1\nscreen\n"
             + "point 0 BackFromControls\npress 0 Submit\nwait 1\npoint 0 Credits\npress 0 Submit\nwait 1\nscreen\n"
             + "point 0 BackFromCredits\npress 0 Submit\nwait 1\npoint 0 Quit\npress 0 Submit\nwait 3\n");
         string[] screens = output.Split("--- screen");
@@ -40,7 +37,7 @@ public class CoreTests
     [Fact]
     public void PlayersJoinWithTheirSkinsAndConfirmNeedsTwoTeams()
     {
-        string output = HostRun.Run(ToPlayerSelection + "point 0 Skin4\npress 0 Submit\nscreen\n"
+        string output = HostRun.Run(HostRun.ToPlayerSelection + "point 0 Skin4\npress 0 Submit\nscreen\n"
             + "point 0 Skin1\npress 0 Submit\nscreen\nconnect 1\npoint 1 Skin2\npress 1 Submit\nscreen\n"
             + "point 0 BackFromPlayers\npress 0 Submit\nwait 1\npoint 0 Play\npress 0 Submit\nwait 1\nscreen\n");
         string[] screens = output.Split("--- screen");
@@ -55,8 +52,7 @@ public class CoreTests
     [Fact]
     public void PickedArenasShowAndEmptySlotsGetRandomOnesBeforeTheGameLoads()
     {
-        string output = HostRun.Run(ToPlayerSelection + "point 0 Skin1\npress 0 Submit\nconnect 1\npoint 1 Skin2\npress 1 Submit\n"
-            + "point 0 ConfirmPlayers\npress 0 Submit\nwait 1\npoint 0 Dohyo\npress 0 Submit\nscreen\n"
+        string output = HostRun.Run(HostRun.ToMainMenu + HostRun.JoinTwoPlayers + "point 0 Dohyo\npress 0 Submit\nscreen\n"
             + "point 1 Railway\npress 1 Submit\npoint 0 ConfirmArenas\npress 0 Submit\nwait 0.1\nscreen\nwait 0.3\nscreen\nwait 2\n");
         string[] screens = output.Split("--- screen");
         Assert.Contains("PlayerArena1 \"DohyoPreview\"", screens[1]);

@@ -10,7 +10,7 @@ public class FighterTests
     [Fact]
     public void ScriptInputWalksAndRunsTheFighter()
     {
-        string output = HostRun.Run(MatchTests.StartMatch
+        string output = HostRun.Run(HostRun.StartMatch
             + "wait 1.8\nscreen\naxis 0 Move_Horizontally 1\nwait 0.5\naxis 0 Move_Horizontally 0\nwait 1\nscreen\n"
             + "hold 0 Charge\nwait 0.5\nrelease 0 Charge\nwait 0.1\nscreen\nwait 1\nscreen\n");
         float[] distance = output.Split("--- screen").Skip(1).Select(Distance).ToArray();
@@ -21,7 +21,7 @@ public class FighterTests
     [Fact]
     public void FighterPushedOutOfTheRingIsOut()
     {
-        string output = HostRun.Run(MatchTests.StartMatch
+        string output = HostRun.Run(HostRun.StartMatch
             + "wait 1.8\naxis 0 Move_Horizontally 1\naxis 0 Move_Vertically -1\nwait 3\nscreen\n");
         Assert.Matches(@"fighter Player2 \(.*\) out", output.Split("--- screen")[1]);
     }

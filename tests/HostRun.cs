@@ -15,6 +15,16 @@ using Xunit;
 /// </summary>
 public static class HostRun
 {
+    // Script openings the tests share: close the connection panel and pass the logo; open the
+    // player selection; from the main screen, join players 1 and 2 (on gamepad 1) and confirm; then
+    // both pick the plain ring and start.
+    public const string ToMainMenu = "point 0 Cancel\npress 0 Submit\npoint 0 Logo\npress 0 Submit\nwait 0.5\n";
+    public const string ToPlayerSelection = ToMainMenu + "point 0 Play\npress 0 Submit\nwait 0.5\n";
+    public const string JoinTwoPlayers = "connect 1\npoint 0 Play\npress 0 Submit\nwait 0.5\npoint 0 Skin1\npress 0 Submit\n"
+        + "point 1 Skin2\npress 1 Submit\npoint 0 ConfirmPlayers\npress 0 Submit\nwait 0.5\n";
+    public const string StartMatch = ToMainMenu + JoinTwoPlayers
+        + "point 0 Dohyo\npress 0 Submit\npoint 1 Dohyo\npress 1 Submit\npoint 0 ConfirmArenas\npress 0 Submit\n";
+
     /// <summary>A script of host/scripts, found from this source file.</summary>
     public static string Script(string name, [CallerFilePath] string testFile = "")
     {

@@ -6,12 +6,10 @@ using Xunit;
 /// </summary>
 public class JobTests
 {
-    private const string ToMainMenu = "point 0 Cancel\npress 0 Submit\npoint 0 Logo\npress 0 Submit\nwait 0.5\n";
-
     [Fact]
     public void GamepadCursorMovesByStickSubmitsUnderItAndHidesWhenUnplugged()
     {
-        string output = HostRun.Run(ToMainMenu + "connect 1\npoint 1 Controls\naxis 1 Navigate_Vertically 1\nwait 0.45\n"
+        string output = HostRun.Run(HostRun.ToMainMenu + "connect 1\npoint 1 Controls\naxis 1 Navigate_Vertically 1\nwait 0.45\n"
             + "axis 1 Navigate_Vertically 0\nscreen\npress 1 Submit\nwait 0.3\ndisconnect 1\nscreen\n");
         string[] screens = output.Split("--- screen");
         Assert.Contains("Cursor2 [cursor at 960, 690]", screens[1]);
@@ -43,7 +41,7 @@ public class JobTests
     [Fact]
     public void PauseMenuPausesResumesAndLeavesForTheMainMenu()
     {
-        string output = HostRun.Run(MatchTests.StartMatch + "wait 2\npress 0 Menu\nwait 0.3\nscreen\naxis 0 Move_Horizontally 1\nwait 0.5\nscreen\n"
+        string output = HostRun.Run(HostRun.StartMatch + "wait 2\npress 0 Menu\nwait 0.3\nscreen\naxis 0 Move_Horizontally 1\nwait 0.5\nscreen\n"
             + "point 0 Resume\npress 0 Submit\nwait 0.5\nscreen\npress 0 Menu\nwait 0.3\npoint 0 MainMenu\npress 0 Submit\nwait 2\nscreen\n");
         string[] screens = output.Split("--- screen");
         Assert.Contains("PauseTitle \"Paused\"", screens[1]);
@@ -57,9 +55,8 @@ public class JobTests
     [Fact]
     public void SmallUIPartsShowVersionOpenTheWebPageAndPreviewTheArena()
     {
-        string output = HostRun.Run(ToMainMenu + "screen\npoint 0 Credits\npress 0 Submit\nwait 0.3\npoint 0 WebPage\npress 0 Submit\n"
-            + "point 0 BackFromCredits\npress 0 Submit\nwait 0.3\npoint 0 Play\npress 0 Submit\nwait 0.3\npoint 0 Skin1\npress 0 Submit\n"
-            + "connect 1\npoint 1 Skin2\npress 1 Submit\npoint 0 ConfirmPlayers\npress 0 Submit\nwait 0.3\npoint 0 Railway\npress 0 Submit\nscreen\n");
+        string output = HostRun.Run(HostRun.ToMainMenu + "screen\npoint 0 Credits\npress 0 Submit\nwait 0.3\npoint 0 WebPage\npress 0 Submit\n"
+            + "point 0 BackFromCredits\npress 0 Submit\nwait 0.3\n" + HostRun.JoinTwoPlayers + "point 0 Railway\npress 0 Submit\nscreen\n");
         Assert.Contains("VersionText \"v0.2.2\"", output);
         Assert.Contains("OpenURL: http://127.0.0.1/credits", output);
         Assert.Contains("SelectedArenaPreview \"RailwayPreview\"", output);

@@ -45,36 +45,10 @@ public class MatchTests
         CircleOfSumo.RoundCompleted += (ended, winner, scores) => lastScores = (int[]) scores.Clone();
     }
 
-    internal const string StartMatch = @"
-connect 1
-wait 0.5
-point 0 Cancel
-press 0 Submit
-point 0 Logo
-press 0 Submit
-wait 0.5
-point 0 Play
-press 0 Submit
-wait 0.3
-point 0 Skin1
-press 0 Submit
-point 1 Skin2
-press 1 Submit
-point 0 ConfirmPlayers
-press 0 Submit
-wait 0.3
-point 0 Dohyo
-press 0 Submit
-point 1 Dohyo
-press 1 Submit
-point 0 ConfirmArenas
-press 0 Submit
-";
-
     [Fact]
     public void CountdownShowsReadyThenGoThenLetsInputThrough()
     {
-        string output = HostRun.Run(StartMatch + @"axis 0 Move_Horizontally 1
+        string output = HostRun.Run(HostRun.StartMatch + @"axis 0 Move_Horizontally 1
 wait 0.9
 screen
 wait 0.3
@@ -97,7 +71,7 @@ screen
     public void TwoPlayerMatchIsPlayedToItsEndAndBackToTheMainMenu()
     {
         string round = "axis 1 Move_Vertically -1\nwait 3.5\naxis 1 Move_Vertically 0\nwait 3.5\n";
-        string output = HostRun.Run(StartMatch + "wait 2\n" + round + round + round + "screen\npress 0 Submit\nwait 2\nscreen\n");
+        string output = HostRun.Run(HostRun.StartMatch + "wait 2\n" + round + round + round + "screen\npress 0 Submit\nwait 2\nscreen\n");
         string[] screens = output.Split("--- screen");
         Assert.Contains("MainMenuButton", screens[1]);
         Assert.Contains("MainMenuCanvas", screens[2]);
