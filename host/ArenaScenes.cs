@@ -134,8 +134,9 @@ public static class ArenaScenes
     private static void Railway(Arena arena)
     {
         var platform = MovingFloor(arena.transform, "Platform", 4.5f);
+        // One push a crossing: a train keeps a steady 4 units a second across the ring.
         var spawner = Spawner<ForwardMover>(arena.transform, "TrainSpawner", "Train", 1.0f, 20, true,
-            (-12, 0, -90), (0, -12, 0));
+            mover => mover.IsForceAddedOnlyOnSpawn = true, (-12, 0, -90), (0, -12, 0));
         var railway = arena.gameObject.AddComponent<RailwayArena>().Set("platform", platform.transform).Set("trainSpawner", spawner);
         Assets.SetBank(railway, "platformRotationSound", "Railway", "PlatformRotation");
         Assets.SetBank(railway, "trainWhistleSound", "Railway", "TrainWhistle");
@@ -145,7 +146,7 @@ public static class ArenaScenes
     }
 
     /// <summary>
-    /// A carousel that swings on its animator's triggers, horses orbiting the centre, and a
+    /// A carousel that swings on its animator's triggers, horses orbiting the centre clear of a
     /// floor that moves to and fro.
     /// </summary>
     private static void Carousel(Arena arena)
@@ -157,7 +158,7 @@ public static class ArenaScenes
 
         for (int i = 0; i < 2; i++)
         {
-            var horse = Add<Rigidbody2D>("Horse" + (i + 1), arena.transform, i == 0 ? 3 : -3, 0);
+            var horse = Add<Rigidbody2D>("Horse" + (i + 1), arena.transform, i == 0 ? 3.5f : -3.5f, 0);
             horse.bodyType = RigidbodyType2D.Kinematic;
             horse.gameObject.AddComponent<CircleCollider2D>().radius = 0.4f;
             horse.gameObject.AddComponent<SpriteRenderer>().sprite = Assets.Placeholder("Horse");
@@ -177,11 +178,22 @@ public static class ArenaScenes
     }
 
     /// <summary>
-    /// A garden: butterflies, clouds, sparkles spawned over time, a bird flying in, a soccer
-    /// ball, and balls thrown across the ring.
+    /// A garden: sticky grass, a pond that is out of bounds, butterflies, clouds, sparkles spawned
+    /// over time, a bird flying in, a soccer ball, and balls thrown across the ring.
     /// </summary>
     private static void Garden(Arena arena)
     {
+        var grass = arena.Child("Floor").GetComponent<FloorMaterial>();
+        grass.DragAddend = 1;
+        grass.ChargeForceMultiplier = 0.8f;
+
+        var pond = Add<CircleCollider2D>("Pond", arena.InvalidArenaBounds.transform, 0, -3.3f);
+        pond.radius = 0.6f;
+        pond.isTrigger = true;
+        pond.gameObject.layer = 8;
+        pond.gameObject.AddComponent<SpriteRenderer>().sprite = Assets.Placeholder("Pond", 120, 120);
+        arena.InvalidArenaBounds.Colliders.Add(pond);
+
         for (int i = 0; i < 2; i++)
         {
             var butterfly = Add<Butterfly>("Butterfly" + (i + 1), arena.transform, i * 2 - 1, 3);
@@ -228,7 +240,7 @@ public static class ArenaScenes
         ballAnimator.runtimeAnimatorController = Animators.Single("Roll");
         ball.gameObject.AddComponent<SoccerBall>().Set("rigidBody", ball).Set("animator", ballAnimator).Set("objectToRotate", ballSprite.transform);
 
-        Spawner<BallThrower>(arena.transform, "BallThrower", "ThrownBall", 0.3f, 15, false, (-9, 4, -10));
+        Spawner<BallThrower>(arena.transform, "BallThrower", "ThrownBall", 0.3f, 15, false, null, (-9, 4, -10));
     }
 
     /// <summary>A floor that carries what stands on it, found by its sensor.</summary>
@@ -246,10 +258,11 @@ public static class ArenaScenes
 
     /// <summary>A physics mover spawner with one body prefab and spawn points (x, y, rotation).</summary>
     private static PhysicsMoverSpawner Spawner<T>(Transform arena, string name, string bodyName, float radius, float force,
-        bool spawnManually, params (float X, float Y, float Rotation)[] points) where T : PhysicsMover
+        bool spawnManually, Action<T> configure, params (float X, float Y, float Rotation)[] points) where T : PhysicsMover
     {
         GameObject moverPrefab = Assets.Prefab(name + "Mover");
         var mover = moverPrefab.AddComponent<T>();
+        configure?.Invoke(mover);
         GameObject bodyPrefab = Assets.Prefab(bodyName);
         var body = bodyPrefab.AddComponent<Rigidbody2D>();
         body.gravityScale = 0;

@@ -166,6 +166,7 @@ public static class MainMenuScene
             .Set("rememberUsernameToggle", Toggle(login, "RememberUsernameToggle", 1300, 330))
             .Set("showPasswordToggle", Toggle(login, "ShowPasswordToggle", 1300, 250))
             .Set("loginButton", NavigationButton(login, "LoginButton", "Log in", 960, 160));
+        login.gameObject.AddComponent<UIOnEnableSelector>().FirstSelected = username;
         panel.gameObject.SetActive(!connectionPanelShown);
         connectionPanelShown = true;
         return connection;
@@ -174,6 +175,7 @@ public static class MainMenuScene
     private static TMP_InputField InputField(Transform parent, string name, float x, float y)
     {
         var field = Image(parent, name, x, y, 400, 60, true).gameObject.AddComponent<TMP_InputField>();
+        field.textComponent = Label(field.transform, name + "Text", string.Empty, x, y);
         return field;
     }
 

@@ -6,6 +6,7 @@ using System.Text;
 using Rewired;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -160,8 +161,9 @@ public class ScriptRunner
     }
 
     /// <summary>
-    /// What the screen shows: the active UI objects (interactive ones marked, with their texts),
-    /// each sprite's position, and in an arena the fighters' positions and alive states.
+    /// What the screen shows: the active UI objects (interactive and selected ones marked, with
+    /// their texts), each sprite's position, and in an arena the fighters' positions and alive
+    /// states.
     /// </summary>
     public static string Screen()
     {
@@ -217,6 +219,11 @@ public class ScriptRunner
             : selectable != null ? (selectable.interactable ? " [button]" : " [button, off]")
             : transform.GetComponent<UICursor>() != null ? string.Format(CultureInfo.InvariantCulture, " [cursor at {0:0}, {1:0}]", transform.position.x, transform.position.y)
             : string.Empty;
+        if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject == transform.gameObject)
+        {
+            mark += " [selected]";
+        }
+
         if (text != null || mark.Length > 0 || transform.GetComponent<Canvas>() != null)
         {
             screen.Append(' ', depth * 2).Append(transform.name).Append(mark);

@@ -6,18 +6,19 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 14 (audio) through the start, then the audio library's rules in-process, on the pool and
-/// player prefabs that the start registers (AudioAssets) and blank clips.
+/// Job 14 (audio) through the start, then the audio library's rules in-process, on the pool,
+/// player prefabs, banks and clip settings that the start registers (AudioAssets) and blank clips.
 /// </summary>
 [Collection("Engine")]
 public class AudioTests
 {
     [Fact]
-    public void MenuMusicAndAMenuSubmitPlay()
+    public void NavigationAndCursorButtonsPlayTheSubmitSound()
     {
         string output = HostRun.Run("wait 1\npoint 0 Cancel\npress 0 Submit\nwait 1\npoint 0 Logo\npress 0 Submit\nwait 1\n", ("SUMO_LOG_AUDIO", "1"));
-        Assert.Contains("Play MenuMusic", output);
-        Assert.True(output.IndexOf("Play Submit") > output.IndexOf("point 0 Logo"), output);
+        int cancel = output.IndexOf("point 0 Cancel"), logo = output.IndexOf("point 0 Logo");
+        Assert.InRange(output.IndexOf("Play Submit", cancel), cancel, logo);
+        Assert.True(output.IndexOf("Play Submit", logo) > logo, output);
     }
 
     [Fact]
@@ -39,38 +40,36 @@ public class AudioTests
     }
 
     [Fact]
-    public void PlayersThatPauseWithTheGameHoldAtTimeScaleZero()
+    public void PlayersHoldWhileTheGameIsPausedAndGoOnAfter()
     {
         Start();
-        SimpleAudioEvent sound = Event(Clip(2), false), music = Event(Clip(2), true);
+        SimpleAudioEvent sound = Event(Clip(2), false), loop = BankEvent("Railway", "PlatformRotation");
         sound.Play(Vector3.zero);
-        music.Play(Vector3.zero);
+        loop.Play(Vector3.zero);
         Engine.RunSeconds(0.5f);
         Time.timeScale = 0;
         Engine.RunSeconds(0.2f);
-        float soundTime = Source(sound).time, musicTime = Source(music).time;
+        float soundTime = Source(sound).time, loopTime = Source(loop).time;
         Engine.RunSeconds(0.5f);
         Assert.Equal(soundTime, Source(sound).time);
-        Assert.True(Source(music).time > musicTime);
+        Assert.Equal(loopTime, Source(loop).time);
         Time.timeScale = 1;
         Engine.RunSeconds(0.1f);
         Assert.True(Source(sound).time > soundTime);
+        Assert.True(Source(loop).time > loopTime);
     }
 
     [Fact]
-    public void EmissionLimitRefusesPlaysOverTheRateUntilTheWindowEnds()
+    public void TheCollisionBumpPlaysOnceATenthOfASecond()
     {
-        AudioClip clip = Start(new AudioClipSettings { EmissionLimit = AudioEmissionLimit.PerFrames, EmissionLimitRate = 2, EmissionLimitFramesInterval = 3 });
-        SimpleAudioEvent sound = Event(clip, false);
-        for (int i = 0; i < 3; i++)
-        {
-            sound.Play(Vector3.zero);
-        }
-
-        Assert.Equal(2, Sources(clip).Length);
-        Engine.RunSeconds(0.1f);
-        sound.Play(Vector3.zero);
-        Assert.Equal(3, Sources(clip).Length);
+        Start();
+        SimpleAudioEvent bump = BankEvent("Collision", "Bump");
+        bump.Play(Vector3.zero);
+        bump.Play(Vector3.zero);
+        Assert.Single(Sources(bump.AudioTrack.AudioClip));
+        Engine.RunSeconds(0.15f);
+        bump.Play(Vector3.zero);
+        Assert.Equal(2, Sources(bump.AudioTrack.AudioClip).Length);
     }
 
     [Fact]
@@ -92,23 +91,19 @@ public class AudioTests
     }
 
     [Fact]
-    public void PitchValuesGoRoundInOrder()
+    public void FootstepPitchesGoRoundInOrder()
     {
-        Start(prefab: p =>
-        {
-            p.PitchValues = p.gameObject.AddComponent<PitchValues>().Set("pitchValues", new List<float> { 0.5f, 2f });
-            p.PitchValues.Mode = PitchValues.PitchMode.Values;
-        });
-        SimpleAudioEvent sound = Event(Clip(0.2f), false);
+        Start();
+        SimpleAudioEvent step = BankEvent("Footsteps", "Step");
         var pitches = new List<float>();
         for (int i = 0; i < 3; i++)
         {
-            sound.Play(Vector3.zero);
-            pitches.Add(Source(sound).pitch);
-            Engine.RunSeconds(0.6f);
+            step.Play(Vector3.zero);
+            pitches.Add(Source(step).pitch);
+            Engine.RunSeconds(0.3f);
         }
 
-        Assert.Equal(new[] { 0.5f, 2f, 0.5f }, pitches);
+        Assert.Equal(new[] { 0.95f, 1.05f, 0.95f }, pitches);
     }
 
     [Fact]
@@ -134,9 +129,9 @@ public class AudioTests
     /// <summary>
     /// A fresh engine, the start's audio assets and an initialised AudioManager, whose static
     /// state is cleared as a new process would have it. Returns a 1 s clip with the given
-    /// settings in the clip settings database; prefab may change the one-shot player prefab.
+    /// settings in the clip settings database.
     /// </summary>
-    private static AudioClip Start(AudioClipSettings settings = null, System.Action<AudioClipPlayer> prefab = null)
+    private static AudioClip Start(AudioClipSettings settings = null)
     {
         Engine.Reset();
         typeof(AudioManager).GetMethod("OnApplicationQuit", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
@@ -144,18 +139,20 @@ public class AudioTests
         AudioManager.StopAllAudio();
         typeof(AudioClipSettingsDatabase).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         AudioAssets.Register();
-        prefab?.Invoke(Prefab(false));
         AudioClip clip = Clip(1);
         if (settings != null)
         {
-            var database = Resources.Load<AudioClipSettingsDatabase>("AudioToolProResources/AudioClipSettingsDatabase");
-            var entries = (System.Collections.IList) typeof(AudioClipSettingsDatabase).GetField("entries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(database);
-            object entry = System.Activator.CreateInstance(typeof(AudioClipSettingsDatabase).GetNestedType("Entry", BindingFlags.NonPublic));
-            entries.Add(entry.Set("AudioClip", clip).Set("Settings", settings));
+            AudioAssets.AddSettings(Resources.Load<AudioClipSettingsDatabase>("AudioToolProResources/AudioClipSettingsDatabase"), clip, settings);
         }
 
         AudioManager.Initialise();
         return clip;
+    }
+
+    /// <summary>An event of one of the start's banks.</summary>
+    private static SimpleAudioEvent BankEvent(string bank, string name)
+    {
+        return (SimpleAudioEvent) Resources.Load<AudioBank<AudioEvent>>(AudioManager.AudioBanksFolder + "/" + bank).AudioEvents.Find(e => e.EventName == name);
     }
 
     private static AudioClip Clip(float seconds)

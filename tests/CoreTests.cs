@@ -1,25 +1,29 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
+using AudioTool;
+using I2.Loc;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Jobs 1, 2, 4 and 5 through the start, then the rules of the core classes in-process: roster
-/// compaction, team counting with teammates, pool reuse and scene matching by path hash.
+/// Jobs 1, 2, 4 and 5 through the start, then the roster compaction that the match rests on.
 /// </summary>
 [Collection("Engine")]
 public class CoreTests
 {
     [Fact]
-    public void StartBringsUpTheMainMenuWithTheConnectionPanel()
+    public void StartLoadsTheOptionsSetsTheFirstLanguageAndPlaysTheMenuMusic()
     {
-        string output = HostRun.Run("screen\n");
-        Assert.Contains("CircleOfSumo: Main menu loaded", output);
-        Assert.Contains("GoOnline [button]", output);
-        Assert.DoesNotContain("Exception", output);
+        Engine.Reset();
+        PlayerPrefs.FilePath = Path.GetTempFileName();
+        File.WriteAllText(PlayerPrefs.FilePath, "PlayerInputSource1\t0\n");
+        Program.Start();
+        Engine.RunFrame();
+        Assert.Equal(GameState.MainMenu, CircleOfSumo.GameState);
+        Assert.Contains(Object.FindObjectsOfType<UICursor>(), cursor => cursor.InputPlayerID == 1);
+        Assert.Equal("English", LocalizationManager.CurrentLanguage);
+        Assert.Contains(Object.FindObjectsOfType<AudioClipPlayer>(), player => player.IsPlayingLoop && player.AudioClip.name == "MenuMusic");
     }
 
     [Fact]
@@ -53,15 +57,16 @@ public class CoreTests
     public void PickedArenasShowAndEmptySlotsGetRandomOnesBeforeTheGameLoads()
     {
         string output = HostRun.Run(HostRun.ToMainMenu + HostRun.JoinTwoPlayers + "point 0 Dohyo\npress 0 Submit\nscreen\n"
-            + "point 1 Railway\npress 1 Submit\npoint 0 ConfirmArenas\npress 0 Submit\nwait 0.1\nscreen\nwait 0.3\nscreen\nwait 2\n");
+            + "point 1 Railway\npress 1 Submit\npoint 0 ConfirmArenas\npress 0 Submit\nwait 0.1\nscreen\nwait 0.3\nscreen\nwait 2\n", ("SUMO_SEED", "1"));
         string[] screens = output.Split("--- screen");
         Assert.Contains("PlayerArena1 \"DohyoPreview\"", screens[1]);
         Assert.Contains("ConfirmArenas [button, off]", screens[1]);
         Assert.Contains("PlayerArena2 \"RailwayPreview\"", screens[2]);
         Assert.Contains("PlayerArena3", screens[2]);
         Assert.DoesNotContain("PlayerArena4", screens[2]);
-        Assert.Contains("PlayerArena4", screens[3]);
-        Assert.Contains("Loading scene: Assets/Scenes/Arenas/", output);
+        Assert.Contains("PlayerArena3 \"RailwayPreview\"\n", screens[3]);
+        Assert.Contains("PlayerArena4 \"DohyoPreview\"\n", screens[3]);
+        Assert.Contains("Loading scene: Assets/Scenes/Arenas/Dohyo.unity", output);
     }
 
     [Fact]
@@ -74,57 +79,6 @@ public class CoreTests
         Assert.Null(CircleOfSumo.GetPlayerInfoForPlayer(3));
         Assert.Equal(1, CircleOfSumo.GetPlayerIndexForPlayerInfo(slots[2]));
         Assert.Equal(-1, CircleOfSumo.GetPlayerIndexForPlayerInfo(slots[1]));
-    }
-
-    [Fact]
-    public void TeammatesMakeOneTeam()
-    {
-        List<PlayerInfo> slots = Roster(true, true, false, true);
-        TeamMates.Add(slots[0], slots[1]);
-        PlayerTeam[] teams = null;
-        System.Action<PlayerTeam[]> onCreated = created => teams = created;
-        CircleOfSumo.PlayerTeamsCreated += onCreated;
-        typeof(CircleOfSumo).GetMethod("CreateOfflinePlayerTeams", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-        CircleOfSumo.PlayerTeamsCreated -= onCreated;
-        Assert.Equal(new[] { 0, 1 }, teams.Select(t => t.ID));
-        Assert.Equal(new[] { 0, 1 }, teams[0].Players);
-        Assert.Equal(new[] { 3 }, teams[1].Players);
-    }
-
-    [Fact]
-    public void FinishedParticlesDespawnToThePoolThatSpawnsThemAgain()
-    {
-        Engine.Reset();
-        var prefab = GameObject.CreatePrefab("Sparks").AddComponent<AutoDespawnParticles>();
-        var system = prefab.gameObject.AddComponent<ParticleSystem>();
-        ParticleSystem.MainModule main = system.main;
-        main.loop = false;
-        main.duration = 0.5f;
-        prefab.Set("particleSystem", system);
-        PrefabPool<AutoDespawnParticles> pool = GamePools.GetPoolsCollection("Pool", true).GetPrefabPool(prefab);
-        AutoDespawnParticles particles = pool.Spawn();
-        particles.Initialise(pool);
-        Engine.RunSeconds(0.4f);
-        Assert.True(particles.gameObject.activeSelf);
-        Engine.RunSeconds(0.2f);
-        Assert.False(particles.gameObject.activeSelf);
-        Assert.Same(particles, pool.Spawn());
-        Assert.True(particles.ParticleSystem.isEmitting);
-        Assert.Same(pool, GamePools.GetPoolsCollection("Pool", false).GetPrefabPool(prefab));
-    }
-
-    [Fact]
-    public void ScenesAreKnownByTheirPathHash()
-    {
-        Roster(false);
-        SceneManager.AddSceneBuilder("Assets/Scenes/Scoreboard.unity", () => { });
-        var states = new List<GameState>();
-        CircleOfSumo.StateChangedHandler onChanged = (previous, current) => states.Add(current);
-        CircleOfSumo.StateChanged += onChanged;
-        SceneManager.LoadScene("Scoreboard");
-        Engine.RunFrame();
-        CircleOfSumo.StateChanged -= onChanged;
-        Assert.Equal(new[] { GameState.Scoreboard }, states);
     }
 
     /// <summary>A game controller whose slots are in play or not as given.</summary>

@@ -7,6 +7,9 @@ public class FighterTests
 {
     private static readonly PlayerInput Idle = new PlayerInput();
 
+    /// <summary>The garden's index in the arena database.</summary>
+    private const int Garden = 3;
+
     [Fact]
     public void ScriptInputWalksAndRunsTheFighter()
     {
@@ -63,41 +66,30 @@ public class FighterTests
     [Fact]
     public void SkinAndFloorChangeTheForces()
     {
-        var fighters = Start(infos =>
+        System.Action<PlayerInfo[]> skins = infos =>
         {
             infos[0].CharacterSkin = Assets.SkinDatabase.CharacterSkins[1];
             infos[1].CharacterSkin = Assets.SkinDatabase.CharacterSkins[2];
-        });
+        };
+        var fighters = Start(skins);
         Assert.Equal(2, fighters[0].GetComponent<Rigidbody2D>().mass);
         Assert.Equal(0.7f, fighters[0].GetComponent<CircleCollider2D>().radius);
         float walked = Walk(fighters[0]);
         Assert.True(Walk(fighters[1]) > walked * 2);
 
-        var floor = Object.FindObjectOfType<FloorMaterial>();
-        floor.MovementForceMultiplier = 0.5f;
-        Assert.True(Walk(fighters[0]) < walked * 0.75f);
-        floor.DragAddend = 1;
-        Engine.RunFrame();
+        // The garden's sticky grass adds to the drag.
+        fighters = Start(skins, Garden);
+        Assert.True(Walk(fighters[0]) < walked * 0.9f);
         Assert.Equal(3, fighters[0].GetComponent<Rigidbody2D>().drag);
     }
 
     [Fact]
-    public void InputsAreDroppedWhileInputIsDisabledOrTheFighterIsOut()
+    public void FighterInThePondIsOutUntilBackOnTheRingButFightersOutOfPlayNeverReturn()
     {
-        var fighters = Start();
-        CircleOfSumo.IsGameInputDisabled = true;
-        Assert.Equal(0, Walk(fighters[0]));
-        CircleOfSumo.IsGameInputDisabled = false;
-        LocalMatch.RingOut(fighters[0]);
+        var fighters = Start(arena: Garden);
+        fighters[0].GetComponent<Rigidbody2D>().position = new Vector2(0, -3.3f);
+        Engine.RunSeconds(0.1f);
         Assert.False(fighters[0].IsAlive);
-        Assert.Equal(0, Walk(fighters[0]));
-    }
-
-    [Fact]
-    public void FighterBackInTheRingIsRestoredButFightersOutOfPlayNeverAre()
-    {
-        var fighters = Start();
-        LocalMatch.RingOut(fighters[0]);
         fighters[0].GetComponent<Rigidbody2D>().position = Vector2.zero;
         Engine.RunSeconds(0.1f);
         Assert.True(fighters[0].IsAlive);
@@ -105,9 +97,9 @@ public class FighterTests
     }
 
     /// <summary>A two-player match with the fighters placed one behind the other on a clear line.</summary>
-    private static PlayerController[] Start(System.Action<PlayerInfo[]> setup = null)
+    private static PlayerController[] Start(System.Action<PlayerInfo[]> setup = null, int arena = 0)
     {
-        var fighters = LocalMatch.Start(2, setup);
+        var fighters = LocalMatch.Start(2, setup, arena);
         fighters[0].GetComponent<Rigidbody2D>().position = new Vector2(-3, -1.5f);
         fighters[1].GetComponent<Rigidbody2D>().position = new Vector2(-1, -1.5f);
         Engine.RunFrame();

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Diagnostics;
 using System.IO;
@@ -11,13 +9,15 @@ using Xunit;
 
 /// <summary>
 /// Runs the start (host/) in a child process on a script, the way a user runs it, and returns
-/// what it printed. Each run gets its own PlayerPrefs file unless the caller names one.
+/// what it printed. Each run gets its own PlayerPrefs file and seed 1 (so that its random draws
+/// repeat, and the arenas drawn for the empty slots let StartMatch begin on the plain ring) unless
+/// the caller names them.
 /// </summary>
 public static class HostRun
 {
     // Script openings the tests share: close the connection panel and pass the logo; open the
     // player selection; from the main screen, join players 1 and 2 (on gamepad 1) and confirm; then
-    // both pick the plain ring and start.
+    // both pick the plain ring and start (on the plain ring, with seed 1).
     public const string ToMainMenu = "point 0 Cancel\npress 0 Submit\npoint 0 Logo\npress 0 Submit\nwait 0.5\n";
     public const string ToPlayerSelection = ToMainMenu + "point 0 Play\npress 0 Submit\nwait 0.5\n";
     public const string JoinTwoPlayers = "connect 1\npoint 0 Play\npress 0 Submit\nwait 0.5\npoint 0 Skin1\npress 0 Submit\n"
@@ -43,6 +43,7 @@ public static class HostRun
             WorkingDirectory = AppContext.BaseDirectory,
         };
         info.Environment["SUMO_PREFS"] = Path.Combine(Path.GetTempPath(), "sumo-" + Guid.NewGuid().ToString("N") + ".prefs");
+        info.Environment["SUMO_SEED"] = "1";
         foreach (var (name, value) in environment)
         {
             info.Environment[name] = value;
@@ -57,18 +58,5 @@ public static class HostRun
             Assert.True(process.WaitForExit(180000), "host did not end");
             return output + error.Result;
         }
-    }
-}
-
-/// <summary>
-/// Nothing in the game makes teammates yet, so tests that need a team set the slot's list as saved
-/// data would.
-/// </summary>
-public static class TeamMates
-{
-    public static void Add(PlayerInfo slot, PlayerInfo teamMate)
-    {
-        var teamMates = (List<PlayerInfo>) typeof(PlayerInfo).GetField("teamMates", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slot);
-        teamMates.Add(teamMate);
     }
 }

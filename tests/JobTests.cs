@@ -1,4 +1,8 @@
 using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -20,18 +24,20 @@ public class JobTests
     [Fact]
     public void ArenaTourRunsEveryArenaBehaviour()
     {
-        string output = HostRun.Run(HostRun.Script("arenas.txt"));
+        string output = HostRun.Run(HostRun.Script("arenas.txt"), ("SUMO_SEED", "0"));
         string[] screens = output.Split("--- screen");
         Assert.Contains("Script ended", output);
-        Assert.Contains(screens, s => s.Contains("Train(Clone)") && s.Contains("Platform"));
+        Assert.Matches(@"fighter Player2 \(0\.00, -2\.[0-9]+\) out", screens[2]);
+        Assert.Contains(Positions(output, "Train\\(Clone\\)"), p => p.magnitude < 4.5f);
         Assert.Contains("Carousel plays", output);
         Assert.Contains("Lantern plays", output);
         Assert.Matches(@"Horse1 \([^)]*\) turned", output);
+        Assert.All(Positions(output, "Horse1"), p => Assert.InRange(p.magnitude, 3.45f, 3.55f));
         Assert.Contains(screens, s => s.Contains("SlidingFloor") && !s.Contains("Player3 (2.00, 0.00)"));
         Assert.Contains("sprite Bird (6.00, 4.00)", output);
         Assert.Contains("ThrownBall(Clone)", output);
         Assert.Matches(@"BallSprite \([^)]*\) turned", output);
-        Assert.Contains("Butterfly1", output);
+        Assert.True(Positions(output, "Butterfly1").Distinct().Count() > 1);
         Assert.Contains("Sparkle(Clone)", output);
         int ringOut = Array.FindIndex(screens, s => s.Contains("particles RingOutParticles(Clone)"));
         Assert.True(ringOut > 0);
@@ -60,5 +66,13 @@ public class JobTests
         Assert.Contains("VersionText \"v0.2.2\"", output);
         Assert.Contains("OpenURL: http://127.0.0.1/credits", output);
         Assert.Contains("SelectedArenaPreview \"RailwayPreview\"", output);
+    }
+
+    /// <summary>Every position printed for the sprite (a pattern) on the screens of the output.</summary>
+    private static Vector2[] Positions(string output, string sprite)
+    {
+        return Regex.Matches(output, "sprite " + sprite + @" \((-?[0-9.]+), (-?[0-9.]+)\)")
+            .Select(m => new Vector2(float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture)))
+            .ToArray();
     }
 }

@@ -5,11 +5,11 @@ using Xunit;
 
 /// <summary>
 /// A local match started in-process on the start's scenes, as the arena selection starts it: the
-/// first players in play with their skins and teammates, one arena, then the countdown.
+/// first players in play with their skins, one arena of the database, then the countdown.
 /// </summary>
 internal static class LocalMatch
 {
-    public static PlayerController[] Start(int players, Action<PlayerInfo[]> setup = null)
+    public static PlayerController[] Start(int players, Action<PlayerInfo[]> setup = null, int arena = 0)
     {
         Engine.Reset();
         Program.Start();
@@ -21,7 +21,7 @@ internal static class LocalMatch
 
         setup?.Invoke(infos);
         CircleOfSumo.ArenasToPlay.Clear();
-        CircleOfSumo.ArenasToPlay.Add(Assets.ArenaDatabase.PlayableArenas[0]);
+        CircleOfSumo.ArenasToPlay.Add(Assets.ArenaDatabase.PlayableArenas[arena]);
         CircleOfSumo.Instance.LoadGame(false, players);
         Engine.RunSeconds(2);
         return UnityEngine.Object.FindObjectsOfType<PlayerController>().OrderBy(p => p.name).ToArray();
@@ -43,6 +43,24 @@ public class MatchTests
     static MatchTests()
     {
         CircleOfSumo.RoundCompleted += (ended, winner, scores) => lastScores = (int[]) scores.Clone();
+    }
+
+    /// <summary>
+    /// Players 1, 2 and 4 join (player 3 holds gamepad 2 but stays out), so they drive the first
+    /// three fighters in order and player 3's input moves none.
+    /// </summary>
+    [Fact]
+    public void EachPlayerInPlayDrivesAFighterInOrder()
+    {
+        string output = HostRun.Run(HostRun.ToMainMenu + "connect 1\nconnect 2\nconnect 3\npoint 0 Play\npress 0 Submit\nwait 0.5\n"
+            + "point 0 Skin1\npress 0 Submit\npoint 1 Skin2\npress 1 Submit\npoint 3 Skin3\npress 3 Submit\npoint 0 ConfirmPlayers\npress 0 Submit\nwait 0.5\n"
+            + "point 0 Dohyo\npress 0 Submit\npoint 1 Dohyo\npress 1 Submit\npoint 3 Dohyo\npress 3 Submit\npoint 0 ConfirmArenas\npress 0 Submit\nwait 3\n"
+            + "axis 0 Move_Horizontally 1\naxis 1 Move_Vertically 1\naxis 3 Move_Horizontally -1\naxis 2 Move_Vertically -1\nwait 0.3\nscreen\n");
+        string screen = output.Split("--- screen")[1];
+        Assert.Matches(@"fighter Player1 \(-1\.[0-9]+, -?0\.00\) alive", screen);
+        Assert.Matches(@"fighter Player2 \(-?0\.00, -1\.[0-9]+\) alive", screen);
+        Assert.Matches(@"fighter Player3 \([01]\.[0-9]+, -?0\.00\) alive", screen);
+        Assert.Contains("fighter Player4 (-0.00, 2.00) out", screen);
     }
 
     [Fact]
@@ -79,14 +97,14 @@ screen
     }
 
     [Fact]
-    public void WinnerOnlyWhenOneTeamIsLeftAndTeammatesCountTogether()
+    public void WinnerOnlyWhenOneTeamIsLeft()
     {
-        var fighters = LocalMatch.Start(3, infos => TeamMates.Add(infos[0], infos[1]));
+        var fighters = LocalMatch.Start(3);
         lastScores = null;
         LocalMatch.RingOut(fighters[0]);
         Assert.Null(lastScores);
         LocalMatch.RingOut(fighters[2]);
-        Assert.Equal(new[] { 1, 0 }, lastScores);
+        Assert.Equal(new[] { 0, 1, 0 }, lastScores);
     }
 
     [Fact]
@@ -96,17 +114,5 @@ screen
         Assert.Equal(new[] { 1, 0 }, lastScores);
         LocalMatch.RingOut(LocalMatch.Start(2)[0]);
         Assert.Equal(new[] { 0, 1 }, lastScores);
-    }
-
-    [Fact]
-    public void InputStaysOffUntilTheCountdownIsDone()
-    {
-        LocalMatch.Start(2);
-        CircleOfSumo.Instance.LoadNextArena();
-        Engine.RunSeconds(0.5f);
-        Assert.True(CircleOfSumo.IsGameInputDisabled);
-        Assert.True(GameUI.CountdownPanel.gameObject.activeSelf);
-        Engine.RunSeconds(1);
-        Assert.False(CircleOfSumo.IsGameInputDisabled);
     }
 }

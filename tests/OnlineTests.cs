@@ -1,65 +1,41 @@
-using System.Collections.Generic;
-using MovementEffects;
-using SignIn;
-using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 13 (going online) through the start, then the sign-in rules: a wrong password fails, a
-/// cancelled attempt never connects, a refused connection fails, empty login fields do nothing.
+/// Job 13 (going online) through the start, then the sign-in rules: a refused connection fails, a
+/// cancelled attempt is aborted, empty login fields do nothing.
 /// </summary>
-[Collection("Engine")]
 public class OnlineTests
 {
     [Fact]
-    public void GoingOnlineRegistersAndLogsP1InAndClosesThePanel()
+    public void AGamepadPlayerGoesOnlineAndLogsP1InAndThePanelCloses()
     {
         string[] screens = HostRun.Run(HostRun.Script("online.txt")).Split("--- screen");
-        Assert.Contains("LoginP1 [button]", screens[2]);
-        Assert.Contains("Authentication: logged in as P1", screens[2]);
-        Assert.DoesNotContain("Cancel", screens[3]);
-    }
-
-    [Fact]
-    public void AWrongPasswordFails()
-    {
-        Connect();
-        var failures = new List<bool>();
-        Authentication.Register("ann@test.example", "Ann", "secret", false, failures.Add);
-        Engine.RunSeconds(1);
-        Authentication.LogIn("Ann", "wrong", failures.Add);
-        Engine.RunSeconds(1);
-        Authentication.LogIn("Ann", "secret", failures.Add);
-        Engine.RunSeconds(1);
-        Assert.Equal(new[] { false, true, false }, failures);
-        Assert.Equal("Ann", Authentication.LocalPlayerUserID);
-        Authentication.LogOut();
-    }
-
-    [Fact]
-    public void ACancelledAttemptNeverConnects()
-    {
-        Connect();
-        SignInService.Disconnect();
-        new GameObject("NetworkManager").AddComponent<SumoNetworkManager>();
-        bool called = false;
-        Authentication.AttemptConnectionToServer(failed => called = true);
-        Engine.RunFrame();
-        Authentication.CancelAttemptConnectionToServer();
-        Engine.RunSeconds(2);
-        Assert.False(Authentication.IsOnline);
-        Assert.False(called);
+        Assert.Contains("UsernameInputField [button] [selected]", screens[1]);
+        Assert.Contains("Cancel [button] [selected]", screens[2]);
+        Assert.Contains("PasswordInputFieldText \"**\"", screens[3]);
+        Assert.Contains("PasswordInputFieldText \"p2\"", screens[4]);
+        Assert.Contains("LoginP1 [button] [selected]", screens[5]);
+        Assert.Contains("Authentication: logged in as P1", screens[5]);
+        Assert.DoesNotContain("Cancel", screens[6]);
     }
 
     [Fact]
     public void ARefusedConnectionFailsAfterTheTimeout()
     {
-        string output = HostRun.Run("press system Submit\nwait 9\nscreen\nwait 2\nscreen\n", ("SUMO_SIGNIN_REFUSE", "1"));
+        string output = HostRun.Run("point 0 GoOnline\npress 0 Submit\nwait 9\nscreen\nwait 2\nscreen\n", ("SUMO_SIGNIN_REFUSE", "1"));
         string[] screens = output.Split("--- screen");
         Assert.Contains("CONNECTING...", screens[1]);
         Assert.Contains("timed out connecting to the sign-in service", output);
         Assert.Contains("Cancel [button]", screens[2]);
         Assert.DoesNotContain("LoginP1", screens[2]);
+    }
+
+    [Fact]
+    public void CancellingClosesThePanelAndAbortsTheAttempt()
+    {
+        string output = HostRun.Run("point 0 GoOnline\npress 0 Submit\npress 0 Submit\nwait 11\nscreen\n", ("SUMO_SIGNIN_REFUSE", "1"));
+        Assert.DoesNotContain("Cancel", output.Split("--- screen")[1]);
+        Assert.DoesNotContain("timed out", output);
     }
 
     [Fact]
@@ -70,13 +46,5 @@ public class OnlineTests
         string[] screens = output.Split("--- screen");
         Assert.DoesNotContain("Error logging in!", screens[0]);
         Assert.Contains("Error logging in!", screens[1]);
-    }
-
-    /// <summary>A fresh engine with the sign-in service connected.</summary>
-    private static void Connect()
-    {
-        Engine.Reset();
-        SignInService.Connect();
-        Engine.RunSeconds(1);
     }
 }

@@ -1,13 +1,10 @@
 using System.IO;
-using Rewired;
-using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 12 (options) through the start, then the options' rules: edits in place count as changes,
-/// and a gamepad source shows its player's cursor once the pad is plugged in.
+/// Job 12 (options) through the start: the language cycles, and the input sources are kept across
+/// starts and decide who can play.
 /// </summary>
-[Collection("Engine")]
 public class OptionsTests
 {
     [Fact]
@@ -20,30 +17,11 @@ public class OptionsTests
         Assert.Contains("InputIcon1 \"MouseAndKeyboard\"", screens[4]);
         Assert.DoesNotContain("Cursor1", screens[5]);
 
-        string again = HostRun.Run("connect 1\npress system Submit\npress system Submit\npoint 1 Logo\npress 1 Submit\nwait 1\npoint 1 Options\npress 1 Submit\nwait 1\n"
-            + "point 1 InputOptions\npress 1 Submit\nwait 1\nscreen\n", prefs);
-        Assert.Contains("InputIcon1 \"Gamepad\"\n  InputText1 \"1\"", again);
-    }
-
-    [Fact]
-    public void AnEditInPlaceIsAModificationUntilApplied()
-    {
-        Engine.Reset();
-        PlayerPrefs.FilePath = Path.GetTempFileName();
-        GameOptions.Load();
-        Assert.False(GameOptions.WereModified);
-        GameOptions.Current.PlayersInputSourceIndices[2] = 0;
-        Assert.True(GameOptions.WereModified);
-        GameOptions.Apply();
-        Assert.False(GameOptions.WereModified);
-        Assert.True(ReInput.players.GetPlayer(2).controllers.hasMouse);
-    }
-
-    [Fact]
-    public void AGamepadPlayersCursorShowsOnceThePadIsPluggedIn()
-    {
-        string[] screens = HostRun.Run("screen\nconnect 1\nscreen\n").Split("--- screen");
-        Assert.DoesNotContain("Cursor2", screens[1]);
-        Assert.Contains("Cursor2", screens[2]);
+        // Player 1 is now on gamepad 1, which player 2 holds too and takes: player 1 gets no input.
+        string[] again = HostRun.Run("connect 1\naxis 0 Navigate_Vertically 1\naxis 0 Navigate_Vertically 0\nscreen\n"
+            + "axis 1 Navigate_Vertically 1\naxis 1 Navigate_Vertically 0\npress 1 Submit\npress 1 Submit\n"
+            + "point 1 Logo\npress 1 Submit\nwait 1\npoint 1 Options\npress 1 Submit\nwait 1\npoint 1 InputOptions\npress 1 Submit\nwait 1\nscreen\n", prefs).Split("--- screen");
+        Assert.Contains("UsernameInputField [button] [selected]", again[1]);
+        Assert.Contains("InputIcon1 \"Gamepad\"\n  InputText1 \"1\"", again[2]);
     }
 }

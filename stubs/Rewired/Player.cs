@@ -1,6 +1,7 @@
 // Stand-in for Rewired.Player: one input player's action values and assigned controllers. The host
 // sets action values per player (the script stands for whatever device the player has); they take
-// effect at the next ReInput.BeginFrameInternal, which also gives the button down/up edges.
+// effect at the next ReInput.BeginFrameInternal, which also gives the button down/up edges. A player
+// with no controller assigned gets no input; the system player takes every device's.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -26,7 +27,7 @@ namespace Rewired
 		internal void BeginFrame()
 		{
 			previous = current;
-			current = new Dictionary<int, float>(pending);
+			current = id == ReInput.SystemPlayerId || controllers.hasAny ? new Dictionary<int, float>(pending) : new Dictionary<int, float>();
 			foreach(int action in current.Keys.Union(previous.Keys))
 			{
 				bool held = Value(current, action) != 0, wasHeld = Value(previous, action) != 0;
@@ -56,6 +57,7 @@ namespace Rewired
 		{
 			private readonly List<Controller> assigned = new List<Controller>();
 
+			internal bool hasAny { get { return assigned.Count > 0; } }
 			public bool hasMouse { get { return Mouse != null; } }
 			public Mouse Mouse { get { return assigned.OfType<Mouse>().FirstOrDefault(); } }
 			public int joystickCount { get { return assigned.Count(c => c.type == ControllerType.Joystick); } }

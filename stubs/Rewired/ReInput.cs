@@ -8,7 +8,7 @@ namespace Rewired
 {
 	public static class ReInput
 	{
-		private const int SystemPlayerId = 9999999;
+		internal const int SystemPlayerId = 9999999;
 
 		public static readonly MappingHelper mapping = new MappingHelper();
 		public static PlayerHelper players { get; private set; } = new PlayerHelper();

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Random (seeded the same on every start, so runs repeat),
+// Stand-in for Unity's UnityEngine.Random (seeded from the clock at each start, or with SUMO_SEED),
 // LayerMask (the project's layer names: Unity's built-in ones and "Arena Triggers"; the host may
 // name more) and the attributes the game's scripts carry (inspector-only ones do nothing).
 using System;
@@ -9,14 +9,22 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static System.Random random = new System.Random(0);
+        // Seeded anew at each start from the clock, as Unity does; the setting SUMO_SEED=N seeds
+        // with N, so that runs repeat.
+        private static System.Random random = Seeded();
 
         // Integer Range excludes max, float Range includes it.
         public static int Range(int min, int max) { return max > min ? random.Next(min, max) : min; }
         public static float Range(float min, float max) { return min + (float)random.NextDouble() * (max - min); }
         public static float value { get { return (float)random.NextDouble(); } }
 
-        internal static void Reset() { random = new System.Random(0); }
+        internal static void Reset() { random = Seeded(); }
+
+        private static System.Random Seeded()
+        {
+            string seed = System.Environment.GetEnvironmentVariable("SUMO_SEED");
+            return new System.Random(string.IsNullOrEmpty(seed) ? System.Environment.TickCount : int.Parse(seed));
+        }
     }
 
     public struct LayerMask
