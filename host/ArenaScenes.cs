@@ -134,9 +134,9 @@ public static class ArenaScenes
     private static void Railway(Arena arena)
     {
         var platform = MovingFloor(arena.transform, "Platform", 4.5f);
-        // One push a crossing: a train keeps a steady 4 units a second across the ring.
-        var spawner = Spawner<ForwardMover>(arena.transform, "TrainSpawner", "Train", 1.0f, 20, true,
-            mover => mover.IsForceAddedOnlyOnSpawn = true, (-12, 0, -90), (0, -12, 0));
+        // A push on every physics step against a drag of 40 holds a train at about 5 units a second,
+        // so fighters in its way are carried along and out rather than stopping it.
+        var spawner = Spawner<ForwardMover>(arena.transform, "TrainSpawner", "Train", 1.0f, 20, 40, true, (-12, 0, -90), (0, -12, 0));
         var railway = arena.gameObject.AddComponent<RailwayArena>().Set("platform", platform.transform).Set("trainSpawner", spawner);
         Assets.SetBank(railway, "platformRotationSound", "Railway", "PlatformRotation");
         Assets.SetBank(railway, "trainWhistleSound", "Railway", "TrainWhistle");
@@ -240,7 +240,7 @@ public static class ArenaScenes
         ballAnimator.runtimeAnimatorController = Animators.Single("Roll");
         ball.gameObject.AddComponent<SoccerBall>().Set("rigidBody", ball).Set("animator", ballAnimator).Set("objectToRotate", ballSprite.transform);
 
-        Spawner<BallThrower>(arena.transform, "BallThrower", "ThrownBall", 0.3f, 15, false, null, (-9, 4, -10));
+        Spawner<BallThrower>(arena.transform, "BallThrower", "ThrownBall", 0.3f, 15, 0, false, (-9, 4, -10));
     }
 
     /// <summary>A floor that carries what stands on it, found by its sensor.</summary>
@@ -257,16 +257,16 @@ public static class ArenaScenes
     }
 
     /// <summary>A physics mover spawner with one body prefab and spawn points (x, y, rotation).</summary>
-    private static PhysicsMoverSpawner Spawner<T>(Transform arena, string name, string bodyName, float radius, float force,
-        bool spawnManually, Action<T> configure, params (float X, float Y, float Rotation)[] points) where T : PhysicsMover
+    private static PhysicsMoverSpawner Spawner<T>(Transform arena, string name, string bodyName, float radius, float force, float drag,
+        bool spawnManually, params (float X, float Y, float Rotation)[] points) where T : PhysicsMover
     {
         GameObject moverPrefab = Assets.Prefab(name + "Mover");
         var mover = moverPrefab.AddComponent<T>();
-        configure?.Invoke(mover);
         GameObject bodyPrefab = Assets.Prefab(bodyName);
         var body = bodyPrefab.AddComponent<Rigidbody2D>();
         body.gravityScale = 0;
         body.mass = 5;
+        body.drag = drag;
         bodyPrefab.AddComponent<CircleCollider2D>().radius = radius;
         bodyPrefab.AddComponent<SpriteRenderer>().sprite = Assets.Placeholder(bodyName, (int) (radius * 200), (int) (radius * 200));
 

@@ -29,6 +29,8 @@ public class JobTests
         Assert.Contains("Script ended", output);
         Assert.Matches(@"fighter Player2 \(0\.00, -2\.[0-9]+\) out", screens[2]);
         Assert.Contains(Positions(output, "Train\\(Clone\\)"), p => p.magnitude < 4.5f);
+        Assert.Matches(@"sprite Train\(Clone\) \(0\.00, [5-9]\.[0-9]+\)", screens[6]);
+        Assert.Matches(@"fighter Player1 \(-?0\.00, [5-9]\.[0-9]+\) out", screens[6]);
         Assert.Contains("Carousel plays", output);
         Assert.Contains("Lantern plays", output);
         Assert.Matches(@"Horse1 \([^)]*\) turned", output);
