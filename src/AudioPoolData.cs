@@ -48,8 +48,7 @@ public class AudioPoolData
 					}
 					else
 					{
-						// Destroys only the component, not its GameObject.
-						GameObject.Destroy( audioSource );
+						GameObject.Destroy( audioSource.gameObject );
 					}
 
 					audioClipPlayersPool.RemoveAt( i );

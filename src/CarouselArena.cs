@@ -34,7 +34,7 @@ public class CarouselArena : MonoBehaviour
 
 		if (animator != null)
 		{
-			animator.SetTrigger(clockwise ? counterclockwiseHash : clockwiseHash);
+			animator.SetTrigger(clockwise ? clockwiseHash : counterclockwiseHash);
 			this.isMovingClockwise = clockwise;
 		}
 

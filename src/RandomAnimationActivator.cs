@@ -35,8 +35,8 @@ public class RandomAnimationActivator : MonoBehaviour
 
         if (animator != null)
         {
-            // Integer Random.Range excludes its upper bound, so index is 0, 1 or 2.
-            int index = Random.Range(0, 3);
+            // Integer Random.Range excludes its upper bound, so index is 0, 1, 2 or 3.
+            int index = Random.Range(0, 4);
             int hash = 0;
             switch (index)
             {

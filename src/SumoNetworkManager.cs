@@ -167,6 +167,9 @@ public class SumoNetworkManager : NATTraversal.NetworkManager
   {
     base.OnStartHost();
 
+    // A new match can be cancelled again.
+    cancelOnlineMatchRequested = false;
+
     // Immediately notify Facilitator if we're searching for online match.
     if (MatchMaker.IsLookingForMatch)
     {
@@ -232,6 +235,8 @@ public class SumoNetworkManager : NATTraversal.NetworkManager
       Debug.LogFormat("NATTraversal: External IP address fetched: {0}", externalIP);
     }
 
+    www.Dispose();
+
     // Set even on failure, so GetNetworkInfoHandler can see an empty address and start a new
     // fetch.
     isDoneFetchingExternalIPv4 = true;
@@ -245,8 +250,8 @@ public class SumoNetworkManager : NATTraversal.NetworkManager
     if (!www.isDone)
     {
       string source = www.url;
-      // The request is disposed only on timeout; the other paths leave it to the caller's
-      // coroutine.
+      // Disposed before the warning; the caller's coroutine disposes it again on every path,
+      // which does no harm.
       www.Dispose();
 
       if (LogFilter.logWarn)
@@ -502,7 +507,7 @@ public class SumoNetworkManager : NATTraversal.NetworkManager
     if (NetworkGameManager.Instance.isServer && !Instance.cancelOnlineMatchRequested)
     {
       // Set before the stage cover moves so a repeated cancel or the disconnects that follow do
-      // nothing. Nothing in this class ever sets it back to false.
+      // nothing. OnStartHost sets it back to false for the next match.
       Instance.cancelOnlineMatchRequested = true;
       NetworkServer.SetAllClientsNotReady();
 
@@ -573,7 +578,7 @@ public class SumoNetworkManager : NATTraversal.NetworkManager
     NetworkServer.SpawnWithClientAuthority(playerInputSender.gameObject, conn);
 
     // The first sorted player that no existing sender points at. The new sender is spawned before
-    // this check, so it stays spawned with no player when none is free.
+    // this check, so it is destroyed again when none is free.
     var targetPlayer = players.FirstOrDefault(player => senders.FirstOrDefault(s => s.Player == player) == null);
     if (targetPlayer != null)
     {
@@ -618,6 +623,7 @@ public class SumoNetworkManager : NATTraversal.NetworkManager
     {
       Debug.LogErrorFormat("No more available PlayerControllers! PlayerControllers: {0} - Existing PlayerInputSenders: {1}",
                            players.Count, senders.Length);
+      NetworkServer.Destroy(playerInputSender.gameObject);
     }
   }
 }

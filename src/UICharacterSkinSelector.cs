@@ -44,6 +44,7 @@ public class UICharacterSkinSelector : MonoBehaviour
     {
         this.interactiveObject = this.GetComponent<UIInteractiveObject>();
         this.portraitImage = this.GetComponentsInChildren<Image>().FirstOrDefault(i => i.name == "Portrait");
+        this.nameText = this.GetComponentsInChildren<TextMeshProUGUI>().FirstOrDefault(i => i.name == "NameText");
     }
 
     protected void Awake()

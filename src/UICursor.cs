@@ -106,7 +106,7 @@ public class UICursor : MonoBehaviour
 			ProcessMovement();
 			
 			// Movement still runs while navigation is off. Only hover, submit and cancel stop.
-			if(SendNavigationEvents)
+			if(SendNavigationEvents && EventSystem.current != null)
 			{
 				ProcessSelection();
 				ProcessSubmitAndCancel();
@@ -235,7 +235,7 @@ public class UICursor : MonoBehaviour
 		pointerEventData.position = canvasSpacePosition;
 		EventSystem.current.RaycastAll(pointerEventData, raycastResults);
 		
-		// On an empty raycast the last blocking object is kept, not cleared.
+		firstRaycastBlockingGameObjectUnderCursor = null;
 		if(raycastResults.Count > 0)
 		{
 			firstRaycastBlockingGameObjectUnderCursor = raycastResults[0].gameObject;

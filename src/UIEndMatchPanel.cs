@@ -32,8 +32,10 @@ public class UIEndMatchPanel : MonoBehaviour
 	
 	private void GoToMainMenuOnSubmit(UIButton button)
 	{
-		// Subscribes before starting the cover move, so the hidden event cannot be missed. The
-		// handler unsubscribes itself, so it runs once per press.
+		// Subscribes before starting the cover move, so the hidden event cannot be missed. A second
+		// press before the stage is hidden replaces the first subscription, so the handler runs
+		// once.
+		StageCover.StageHidden -= StageCoverOnStageHidden;
 		StageCover.StageHidden += StageCoverOnStageHidden;
 		GameUI.StageCover.Move();
 	}

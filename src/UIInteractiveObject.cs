@@ -87,8 +87,6 @@ public class UIInteractiveObject : BaseBehavior
 	protected void Disable()
 	{
 		cursorsOver.Clear();
-		// Deselect checks isInteractive, which is already false here. IsSelected therefore stays
-		// true and no deselect event fires.
 		if(IsSelected) Deselect();
 		
 		if(DisableEvent != null) DisableEvent(this);
@@ -166,7 +164,8 @@ public class UIInteractiveObject : BaseBehavior
 	
 	private void Deselect()
 	{
-		if(!isInteractive) return;
+		// Checks the selection, not isInteractive, which Disable has already cleared.
+		if(!IsSelected) return;
 		
 		IsSelected = false;
 		

@@ -602,9 +602,8 @@ public static partial class YMath
               distanceToIntersection = -(distance / dotProduct);
 
         // A direction parallel to the plane makes dotProduct 0 and the quotient infinite. If the
-        // origin also lies in the plane both are 0 and the quotient is NaN, which passes this test
-        // and yields a NaN intersection.
-        if (float.IsInfinity(distanceToIntersection))
+        // origin also lies in the plane both are 0 and the quotient is NaN.
+        if (float.IsInfinity(distanceToIntersection) || float.IsNaN(distanceToIntersection))
         {
             intersection = Vector3.zero;
             return false;
@@ -1197,9 +1196,13 @@ public static partial class YMath
             {
                 planeUp = new Vector3(1f, 1f, (planeNormal.x + planeNormal.y) / -planeNormal.z).normalized;
             }
-            else
+            else if (!Mathf.Approximately(planeNormal.y, 0f))
             {
                 planeUp = new Vector3(1f, (planeNormal.x + planeNormal.z) / -planeNormal.y, 1f).normalized;
+            }
+            else
+            {
+                planeUp = new Vector3((planeNormal.y + planeNormal.z) / -planeNormal.x, 1f, 1f).normalized;
             }
             Vector3 planeRight = Vector3.Cross(planeNormal, planeUp);
             

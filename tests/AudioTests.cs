@@ -126,6 +126,85 @@ public class AudioTests
         Assert.Single(Sources(scaled));
     }
 
+    [Fact]
+    public void ARestartedPlayerPlaysOnAndADisabledOneReportsItOnlyForThatPlayback()
+    {
+        Start();
+        SimpleAudioEvent sound = Event(Clip(1), false);
+        sound.Play(Vector3.zero);
+        Engine.RunSeconds(0.1f);
+        AudioClipPlayer player = Player(sound);
+        player.Play();
+        Engine.RunSeconds(0.1f);
+        Assert.True(player.IsActive && player.IsPlaybackStarted);
+        player.gameObject.SetActive(false);
+        Engine.RunSeconds(0.1f);
+        sound.Play(Vector3.zero);
+        Assert.Same(player, Player(sound));
+        bool? disabledWhilePlaying = null;
+        player.PlaybackEnded += (p, disabled) => disabledWhilePlaying = disabled;
+        Engine.RunSeconds(1.2f);
+        Assert.False(disabledWhilePlaying);
+    }
+
+    [Fact]
+    public void AFadeStartedWhenAnotherEndsRunsAndAFadeSplitAcrossTracksEndsOnTime()
+    {
+        AudioClip clip = Start();
+        var handler = AudioManager.AudioHandler.Get(new GameObject("Owner").AddComponent<Owner>());
+        handler.Play(Prefab(false), clip, Vector3.zero);
+        Engine.RunSeconds(0.1f);
+        bool fadedIn = false;
+        handler.FadeOut(0.1f, h => h.FadeIn(0.1f, ended => fadedIn = true));
+        Engine.RunSeconds(0.5f);
+        Assert.True(fadedIn);
+        Assert.Equal(1f, Sources(clip).Single().volume, 3);
+        var last = AudioManagerUtilities.FadeData.GetFadeDataAccrossTracks(Clip(2), 0, 1, 5, 3)[2];
+        Assert.Equal(1f, last.EndVolume, 3);
+        Assert.Equal(1f, last.FadeTime, 3);
+    }
+
+    [Fact]
+    public void AGoneOwnersPlayerStopsReportingAndNullTracksOrDisabledPrefabsPlayNothing()
+    {
+        Start();
+        AudioClip shortClip = Clip(0.5f), longClip = Clip(2);
+        var owner = new GameObject("Owner").AddComponent<Owner>();
+        var handler = AudioManager.AudioHandler.Get(owner);
+        handler.Play(Prefab(false), shortClip, Vector3.zero);
+        Object.Destroy(owner.gameObject);
+        Engine.RunFrame();
+        handler.OnOwnerDestroyed();
+        Assert.Same(handler, AudioManager.AudioHandler.Get(new GameObject("Next").AddComponent<Owner>()));
+        int ended = 0;
+        handler.PlaybackEnded += h => ended++;
+        handler.Play(Prefab(false), longClip, Vector3.zero);
+        Engine.RunSeconds(1);
+        Assert.Empty(Sources(shortClip));
+        Assert.Equal(0, ended);
+
+        new SimpleAudioEvent { AudioTrack = null }.Update();
+
+        // The loop pool preloads two players; with both in use, a disabled prefab gives a third.
+        SimpleAudioEvent first = Event(Clip(1), true), second = Event(Clip(1), true), third = Event(Clip(1), true);
+        first.Play(Vector3.zero);
+        second.Play(Vector3.zero);
+        Prefab(true).enabled = false;
+        try
+        {
+            Assert.True(System.Threading.Tasks.Task.Run(() => third.Play(Vector3.zero)).Wait(5000), "play did not return");
+            Assert.Empty(Sources(third.AudioTrack.AudioClip));
+        }
+        finally
+        {
+            Prefab(true).enabled = true;
+        }
+    }
+
+    private class Owner : MonoBehaviour
+    {
+    }
+
     /// <summary>
     /// A fresh engine, the start's audio assets and an initialised AudioManager, whose static
     /// state is cleared as a new process would have it. Returns a 1 s clip with the given
@@ -176,6 +255,11 @@ public class AudioTests
     private static AudioSource[] Sources(AudioClip clip)
     {
         return Object.FindObjectsOfType<AudioSource>().Where(s => s.clip == clip).ToArray();
+    }
+
+    private static AudioClipPlayer Player(SimpleAudioEvent audioEvent)
+    {
+        return Object.FindObjectsOfType<AudioClipPlayer>().Single(p => p.AudioClip == audioEvent.AudioTrack.AudioClip);
     }
 
     private static AudioSource Source(SimpleAudioEvent audioEvent)

@@ -32,7 +32,7 @@ public class JobTests
         Assert.Matches(@"sprite Train\(Clone\) \(0\.00, [5-9]\.[0-9]+\)", screens[6]);
         Assert.Matches(@"fighter Player1 \(-?0\.00, [5-9]\.[0-9]+\) out", screens[6]);
         Assert.Contains("Carousel plays", output);
-        Assert.Contains("Lantern plays", output);
+        Assert.Contains("Lantern plays Animation4", output);
         Assert.Matches(@"Horse1 \([^)]*\) turned", output);
         Assert.All(Positions(output, "Horse1"), p => Assert.InRange(p.magnitude, 3.45f, 3.55f));
         Assert.Contains(screens, s => s.Contains("SlidingFloor") && !s.Contains("Player3 (2.00, 0.00)"));

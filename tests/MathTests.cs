@@ -132,6 +132,9 @@ public class MathTests
         Vector3 first = points[0];
         YMath.SortPointInPolygon(ref points, 0, Vector3.zero, V(0.6f, 0, 0.8f));
         Assert.Equal(first, points[2]);
+        points = Poly(V(0, 0, 0), V(0, 2, 2), V(0, 2, 0), V(0, 0, 2));
+        YMath.SortPointInPolygon(ref points, 0, Vector3.zero, Vector3.right);
+        Assert.Equal(Vector3.zero, points[2]);
     }
 
     [Fact]

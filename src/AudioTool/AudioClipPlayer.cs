@@ -138,7 +138,8 @@ namespace AudioTool
 		void OnDisable()
 		{
 			// Disabling mid-playback stops at once with no fade. The remembered clip makes
-			// PlaybackEnded report disabledWhilePlaying as true.
+			// PlaybackEnded report disabledWhilePlaying as true until the pool takes the player
+			// back.
 			if (IsPlaybackStarted && !AudioManager.ApplicationIsQuitting)
 			{
 				playingClipBeforeDisable = AudioClip;
@@ -155,6 +156,7 @@ namespace AudioTool
 			Pool.Despawn(this);
 			if (Despawned != null) Despawned(this);
 			IsWaitingRecycle = false;
+			playingClipBeforeDisable = null;
 		}
 	
 		public void Copy(AudioClipPlayer source)
@@ -188,8 +190,9 @@ namespace AudioTool
 			else if (audioSource.clip != null)
 			{
 				// Any previous playback is ended immediately, with no fade, before the new one
-				// starts.
+				// starts. The stop marks the player for recycling, which the new playback undoes.
 				DoStopRoutine(0);
+				IsWaitingRecycle = false;
 				playbackData.Initialise(this);
 
 				playbackRoutineHandler = PlaybackRoutine;
@@ -252,8 +255,10 @@ namespace AudioTool
 		{
 			fadeRoutineHandler = null;
 			volumeFader.Reset();
-			if (fadeEndedUserCallback != null) fadeEndedUserCallback(audioClipPlayer);
+			// Cleared before the call, so a fade that the callback starts keeps its own callback.
+			var userCallback = fadeEndedUserCallback;
 			fadeEndedUserCallback = null;
+			if (userCallback != null) userCallback(audioClipPlayer);
 		}
 
 		/// <summary>
@@ -760,9 +765,10 @@ namespace AudioTool
 					} 
 					else
 					{
-						// The callback fires on the tick after lerpFactor passes 1, and only once.
-						if (fadeEndedCallback != null) fadeEndedCallback(audioClipPlayer);
+						// The callback fires on the tick after lerpFactor passes 1, and only once. It
+						// may start a new fade, so this one expires before it runs.
 						isExpired = true;
+						if (fadeEndedCallback != null) fadeEndedCallback(audioClipPlayer);
 					}
 				}
 			}

@@ -28,9 +28,8 @@ namespace AudioTool
             ClampVolumeScaler();
 
             var playVolume = GetPlayVolume() * VolumeScaler;
-            // Storing the product, not VolumeScaler, makes the next Update differ and rescale:
-            // base 0.8, scaler 0.5 gives 0.4, then Update sees 0.5 not equal to 0.4.
-            previousVolumeScaler = playVolume;
+            // The scaler is already in the play volume, so the next Update does not rescale.
+            previousVolumeScaler = VolumeScaler;
             Track.Play(parent, playVolume);
         }
 
@@ -41,7 +40,7 @@ namespace AudioTool
             ClampVolumeScaler();
 
             var playVolume = GetPlayVolume() * VolumeScaler;
-            previousVolumeScaler = playVolume;
+            previousVolumeScaler = VolumeScaler;
             Track.Play(position, playVolume);
         }
 
@@ -73,7 +72,7 @@ namespace AudioTool
 
 		public virtual void Update()
         {
-            if (!Application.isPlaying) { return; }
+            if (!Application.isPlaying || Track == null) { return; }
 
             // Rescales live instances only when the scaler changed since the last play or update.
             if (!VolumeScaler.IsEqualTo(previousVolumeScaler))
@@ -82,7 +81,6 @@ namespace AudioTool
                 Track.ScaleVolume(VolumeScaler);
             }
 
-            // Assumes Track is not null; Update has no null check, unlike Play and Stop.
             Track.Update();
         }
 

@@ -544,7 +544,8 @@ namespace AudioTool
       AudioClipPlayer player = null;
 
       // The pool may hand back a disabled component. That one is destroyed and the spawn is
-      // retried until an enabled player is returned.
+      // retried until an enabled player is returned. A disabled prefab gives only disabled copies,
+      // so then nothing plays.
       while (player == null)
       {
         player = AudioPool.SpawnAudioPlayer(prefab, parent);
@@ -553,8 +554,13 @@ namespace AudioTool
         {
           Debug.LogWarning(
             "The AudioPool spawned an instance with a disabled audio clip player component. The instance will be destroyed.");
-          UnityEngine.Object.Destroy(player);
+          UnityEngine.Object.Destroy(player.gameObject);
           player = null;
+
+          if (prefab.enabled == false)
+          {
+            return null;
+          }
         }
       }
 
@@ -1299,6 +1305,14 @@ namespace AudioTool
         var managedInstance = lastAudioClipPlayer;
         lastAudioClipPlayer = null;
 
+        // Outside a level change the current player plays on, so it stops reporting to this
+        // handler before the handler is reused.
+        if (!levelWillBeLoadedWasCalled && managedInstance != null)
+        {
+          managedInstance.PlaybackEnded = null;
+          managedInstance.Playback = null;
+        }
+
         for (int i = eligibleForReleaseInstances.Count - 1; i >= 0; i--)
         {
           var instance = eligibleForReleaseInstances[i];
@@ -1451,12 +1465,14 @@ namespace AudioTool
 
       private void NotifyFadeEnded(AudioClipPlayer audioClipPlayer)
       {
-        if (userFadeEndedHandler != null)
-        {
-          userFadeEndedHandler(this);
-        }
-
+        // Cleared before the call, so a fade that the handler starts keeps its own handler.
+        var fadeEndedHandler = userFadeEndedHandler;
         userFadeEndedHandler = null;
+
+        if (fadeEndedHandler != null)
+        {
+          fadeEndedHandler(this);
+        }
       }
 
       private bool EnsureValidity(string callerMethod)

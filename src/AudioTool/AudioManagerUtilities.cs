@@ -268,7 +268,7 @@ namespace AudioTool
 			/// <summary>
 			/// Splits one fade across numTracks back-to-back plays of clip, one entry per play.
 			/// Example: clip 2s, fade 0 to 1 over 5s, three tracks: 0-0.4, 0.4-0.8, then 0.8 would
-			/// reach 1.2, so it is clamped to 1 and the length becomes 2*1/1.2, about 1.67s.
+			/// reach 1.2, so it is clamped to 1 and the length becomes 2*0.2/0.4, 1s.
 			/// fadeTime of zero divides by zero.
 			/// </summary>
 			public static List<FadeData> GetFadeDataAccrossTracks( AudioClip clip, float startVolume, float endVolume, float fadeTime, int numTracks, float lengthOverridedDelta = 0.0f )
@@ -291,7 +291,7 @@ namespace AudioTool
 					// in proportion.
 					if ((isFadeIn && endVol > endVolume) || (isFadeIn == false && endVol < endVolume))
 					{
-						length = length * endVolume / endVol;
+						length = length * (endVolume - newFadeData.StartVolume) / (endVol - newFadeData.StartVolume);
 						endVol = endVolume;
 					}
 
