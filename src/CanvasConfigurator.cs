@@ -49,11 +49,11 @@ public class CanvasConfigurator : MonoBehaviour
         float screenWidth = Screen.width;
         float screenHeight = Screen.height;
 
-        float resolution = screenWidth/screenHeight;
+        float screenAspectRatio = screenWidth/screenHeight;
 
         // Screens as wide as the target or narrower (for example 4:3 ≈ 1.33 ≤ 1.78) match width
         // and keep 16:9.
-        if (resolution <= AspectRatio)
+        if (screenAspectRatio <= AspectRatio)
         {
             this.canvasScaler.matchWidthOrHeight = 0f;
             this.aspectRatioFitter.aspectRatio = this.AspectRatio;
@@ -63,7 +63,7 @@ public class CanvasConfigurator : MonoBehaviour
             // Wider screens (for example 21:9 ≈ 2.33) match height and stretch the fitter to the
             // full screen ratio.
             this.canvasScaler.matchWidthOrHeight = 1f;
-            this.aspectRatioFitter.aspectRatio = resolution;
+            this.aspectRatioFitter.aspectRatio = screenAspectRatio;
         }
     }
 }

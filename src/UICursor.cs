@@ -142,8 +142,8 @@ public class UICursor : MonoBehaviour
 		}
 		else
 		{
-			// Axis IDs 4 and 5 are Rewired action IDs for this player's cursor movement.
-			Vector2 movement = inputPlayer.GetAxis2D(4, 5);
+			// Rewired action IDs for this player's cursor movement.
+			Vector2 movement = inputPlayer.GetAxis2D(InputActions.Navigate_Horizontally, InputActions.Navigate_Vertically);
 			
 			if(!movement.IsZero()) timerToMaxMovementSpeed += Time.unscaledDeltaTime;
 			else timerToMaxMovementSpeed = 0;
@@ -188,7 +188,7 @@ public class UICursor : MonoBehaviour
 	
 	private void ProcessSubmitAndCancel()
 	{
-		if(inputPlayer.GetButtonDown(6))
+		if(inputPlayer.GetButtonDown(InputActions.Submit))
 		{
 			// The stamp marks where the press landed. It is placed even when nothing interactive
 			// is under the cursor.
@@ -205,7 +205,7 @@ public class UICursor : MonoBehaviour
 			}
 		}
 		
-		if(inputPlayer.GetButtonDown(7))
+		if(inputPlayer.GetButtonDown(InputActions.Cancel))
 		{
 			for(int i = 0; i < interactiveObjects.Count; i++)
 			{
@@ -228,11 +228,11 @@ public class UICursor : MonoBehaviour
 		stamp.transform.position = transform.position;
 	}
 	
-	private void GetInteractiveObjectsAtPosition(Vector2 canvasSpacePosition, List<UIInteractiveObject> interactiveObjects)
+	private void GetInteractiveObjectsAtPosition(Vector2 screenPosition, List<UIInteractiveObject> interactiveObjects)
 	{
 		interactiveObjects.Clear();
 		
-		pointerEventData.position = canvasSpacePosition;
+		pointerEventData.position = screenPosition;
 		EventSystem.current.RaycastAll(pointerEventData, raycastResults);
 		
 		firstRaycastBlockingGameObjectUnderCursor = null;

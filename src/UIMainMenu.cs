@@ -175,12 +175,6 @@ public class UIMainMenu : MonoBehaviour
         int teamsCount, playersCount, selectedArenasCount;
         GetTeamsAndPlayersAndSelectedArenasCounts(out teamsCount, out playersCount, out selectedArenasCount);
 
-        var playersInfo = new PlayerInfo[CircleOfSumo.PlayersInfoCount];
-        for (int i = 0; i < playersInfo.Length; i++)
-        {
-            playersInfo[i] = CircleOfSumo.GetPlayerInfoAtIndex(i);
-        }
-
         // Re-checks the team rule because the button state may lag behind the latest PlayerInfo
         // change.
         if (teamsCount >= 2)
@@ -351,7 +345,7 @@ public class UIMainMenu : MonoBehaviour
 	/// </summary>
 	private static void GetTeamsAndPlayersAndSelectedArenasCounts(out int teamsCount, out int playersCount, out int selectedArenasCount)
 	{
-		int notInPlayPlayersMask = 0;
+		int countedPlayersMask = 0;
 
 		teamsCount = 0;
         playersCount = 0;
@@ -364,15 +358,15 @@ public class UIMainMenu : MonoBehaviour
 			{
 				++playersCount;
 
-				if ((notInPlayPlayersMask & (1 << playerInfo.InputPlayerID)) == 0)
+				if ((countedPlayersMask & (1 << playerInfo.InputPlayerID)) == 0)
 				{
 					++teamsCount;
 
-					notInPlayPlayersMask |= (1 << playerInfo.InputPlayerID);
+					countedPlayersMask |= (1 << playerInfo.InputPlayerID);
 					for (int j = 0; j < playerInfo.TeamMatesCount; j++)
 					{
 						PlayerInfo teamMate = playerInfo.GetTeamMateAtIndex(j);
-						notInPlayPlayersMask |= (1 << teamMate.InputPlayerID);
+						countedPlayersMask |= (1 << teamMate.InputPlayerID);
 					}
 				}
 
