@@ -40,15 +40,15 @@ public class AudioPoolData
 			{
 				for (var i = audioClipPlayersPool.Count - 1; i >= PreloadCount; i--)
 				{
-					AudioClipPlayer audioSource = audioClipPlayersPool[i];
+					AudioClipPlayer player = audioClipPlayersPool[i];
 
-					if (audioSource == null)
+					if (player == null)
 					{
 						Debug.LogWarning( "AudioPool: an instance inside the pool has been destroyed!" );
 					}
 					else
 					{
-						GameObject.Destroy( audioSource.gameObject );
+						GameObject.Destroy( player.gameObject );
 					}
 
 					audioClipPlayersPool.RemoveAt( i );
@@ -58,11 +58,11 @@ public class AudioPoolData
 			{
 				for (var i = 0; i < -difference; i++)
 				{
-					var newAudioSource = GameObject.Instantiate( Prefab );
+					var newPlayer = GameObject.Instantiate( Prefab );
 
 					// Despawn parents the new instance to the persistent AudioPool, deactivates it
 					// and adds it to the idle list.
-					Despawn( newAudioSource );
+					Despawn( newPlayer );
 				}
 			}
 		}
@@ -77,7 +77,6 @@ public class AudioPoolData
 	{
 		AudioClipPlayer instance = null;
 		var pool = audioClipPlayersPool;
-		var prefab = Prefab;
 
 		// Takes the most recently despawned instance and skips entries whose objects were
 		// destroyed while pooled.
@@ -94,7 +93,7 @@ public class AudioPoolData
 
 		if (instance == null)
 		{
-			instance = GameObject.Instantiate( prefab ) as AudioClipPlayer;
+			instance = GameObject.Instantiate( Prefab );
 		}
 		else
 		{

@@ -19,7 +19,7 @@ namespace AudioTool
         {
             // Every asset in this resources folder is cast to IAudioBank, so a ScriptableObject
             // there that does not implement it makes the cast throw.
-            var audioBanks = Resources.LoadAll<ScriptableObject>("AudioToolProResources/AudioBanks").Select(x => (IAudioBank)x);
+            var audioBanks = Resources.LoadAll<ScriptableObject>(AudioManager.AudioBanksFolder).Select(x => (IAudioBank)x);
             foreach (var bank in audioBanks)
             {
                 bank.Initalise();

@@ -78,13 +78,13 @@ namespace AudioTool
 			{
 				return false;
 			}
-			AudioLayerObject aplObject = AudioLayerObject.Get( gameObject );
-			if (aplObject == null)
+			AudioLayerObject layerObject = AudioLayerObject.Get( gameObject );
+			if (layerObject == null)
 			{
 				return false;
 			}
 
-			return HasLayer( aplObject.AudioLayer.Value );
+			return HasLayer( layerObject.AudioLayer.Value );
 		}
 
 

@@ -634,7 +634,7 @@ namespace AudioTool
     }
 
     private static void PlayAudioDelayed(float delaySeconds, bool useUnscaledDeltaTime, AudioClipPlayer prefab,
-      AudioClip audioClip, Transform transform, float x, float y, float z,
+      AudioClip audioClip, Transform parent, float x, float y, float z,
       CanPlayOnDelayExpiredHandler canPlayOnDelayExpired)
     {
       if (audioClip != null)
@@ -642,7 +642,7 @@ namespace AudioTool
         var delayedWorkloadData = GetPlayDelayedRequest();
         delayedWorkloadData.AudioClip = audioClip;
         delayedWorkloadData.Prefab = prefab;
-        delayedWorkloadData.Parent = transform;
+        delayedWorkloadData.Parent = parent;
         delayedWorkloadData.DelayTimer = delaySeconds;
         delayedWorkloadData.UseUnscaledDeltaTime = useUnscaledDeltaTime;
         delayedWorkloadData.Position.Set(x, y, z);
@@ -919,20 +919,20 @@ namespace AudioTool
 
     private static void RegisterPlayingClip(AudioClip audioClip, AudioClipPlayer audioClipPlayer)
     {
-      HashSet<AudioClipPlayer> list;
-      if (playingPlayersByClip.TryGetValue(audioClip, out list))
+      HashSet<AudioClipPlayer> playingPlayers;
+      if (playingPlayersByClip.TryGetValue(audioClip, out playingPlayers))
       {
         // A duplicate is only logged. The set keeps one entry, so emission counting and volume
         // sharing count the player once.
-        if (!list.Add(audioClipPlayer))
+        if (!playingPlayers.Add(audioClipPlayer))
         {
           Debug.LogError("The AudioClipPlayer instance has been already registered!");
         }
       }
       else
       {
-        list = new HashSet<AudioClipPlayer> {audioClipPlayer};
-        playingPlayersByClip.Add(audioClip, list);
+        playingPlayers = new HashSet<AudioClipPlayer> {audioClipPlayer};
+        playingPlayersByClip.Add(audioClip, playingPlayers);
         // Every clip key in playingPlayersByClip needs a matching expired bag. OnUpdate depends on
         // these two dictionaries being kept in step.
         expiredPlayersEachUpdate.Add(audioClip, new HashSet<AudioClipPlayer>());
@@ -1379,7 +1379,7 @@ namespace AudioTool
         }
       }
 
-      private void AudioManagerOnLevelWasLoaded(int i)
+      private void AudioManagerOnLevelWasLoaded(int level)
       {
         if (IsValid)
         {
@@ -1455,11 +1455,11 @@ namespace AudioTool
         AudioClipName = lastAudioClipPlayer.AudioClip.name;
       }
 
-      private void PlaybackCallback(float f, bool b)
+      private void PlaybackCallback(float audioSourceTime, bool restarted)
       {
         if (Playback != null)
         {
-          Playback(this, f, b);
+          Playback(this, audioSourceTime, restarted);
         }
       }
 

@@ -70,7 +70,7 @@ namespace AudioTool
 			if (PersistentInstance == null)
 			{
 				PersistentInstance = Resources.Load<AudioPool>( "AudioToolProResources/AudioPool/AudioPool" );
-				PersistentInstance = Instantiate( PersistentInstance ) as AudioPool;
+				PersistentInstance = Instantiate( PersistentInstance );
 
 				DontDestroyOnLoad( PersistentInstance.gameObject );
 
