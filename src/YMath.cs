@@ -348,21 +348,21 @@ public static partial class YMath
         float uc = ((a.y - point.y)*(b.x - a.x) - (a.x - point.x)*(b.y - a.y)) / udenom;
 
         // Distance from the point to the segment's line.
-        float uceq = Mathf.Abs(uc) * Mathf.Sqrt(udenom);
+        float distanceToLine = Mathf.Abs(uc) * Mathf.Sqrt(udenom);
 
         float distance;
         if (u >= 0f && u <= 1f)
         {
-            distance = (uceq);
+            distance = distanceToLine;
         }
         else // point don't lie between points of segment.
         {
             // Distance is from closest end point to point.
-            float cdistapoint = (point.x - a.x) * (point.x - a.x) + (point.y - a.y) * (point.y - a.y);
-            float cdistbpoint = (point.x - b.x) * (point.x - b.x) + (point.y - b.y) * (point.y - b.y);
+            float squaredDistanceToA = (point.x - a.x) * (point.x - a.x) + (point.y - a.y) * (point.y - a.y);
+            float squaredDistanceToB = (point.x - b.x) * (point.x - b.x) + (point.y - b.y) * (point.y - b.y);
 
             // Squared distances are compared first and only the smaller is rooted.
-            distance = Mathf.Sqrt(cdistapoint < cdistbpoint ? cdistapoint : cdistbpoint);
+            distance = Mathf.Sqrt(squaredDistanceToA < squaredDistanceToB ? squaredDistanceToA : squaredDistanceToB);
         }
 
         return distance;
@@ -464,12 +464,12 @@ public static partial class YMath
         float uc = ((a.y - point.y) * (b.x - a.x) - (a.x - point.x) * (b.y - a.y)) / udenom;
 
         // Distance from the point to the segment's line.
-        float uceq = Mathf.Abs(uc) * Mathf.Sqrt(udenom);
+        float distanceToLine = Mathf.Abs(uc) * Mathf.Sqrt(udenom);
 
         float distance;
         if (u >= 0f && u <= 1f)
         {
-            distance = (uceq);
+            distance = distanceToLine;
         }
         else // point don't lie between points of segment.
         {
@@ -775,8 +775,8 @@ public static partial class YMath
     {
         // True when the x values match, meaning a vertical reference line; slope form cannot
         // describe it, so x alone is compared.
-        var isHorizontal = Approximately(pointA1.x, pointA2.x);
-        if (!isHorizontal)
+        var isVertical = Approximately(pointA1.x, pointA2.x);
+        if (!isVertical)
         {
             var slope = (pointA2.y - pointA1.y) / (pointA2.x - pointA1.x);
             var yIntercept = pointA1.y - slope * pointA1.x;
@@ -858,10 +858,10 @@ public static partial class YMath
         // offset. The quadratic curve's midpoint sits halfway between the line's midpoint and the
         // control, so when curve lies halfway between from and to along the line, the curve passes
         // through it at t 0.5.
-        Vector3 vector = Vector3.Normalize(to - from);
-        float dot = Vector3.Dot(vector, curve - from);
-        Vector3 vector2 = from + vector * dot;
-        return vector2 + (curve - vector2) * 2;
+        Vector3 lineDirection = Vector3.Normalize(to - from);
+        float dot = Vector3.Dot(lineDirection, curve - from);
+        Vector3 curveOnLine = from + lineDirection * dot;
+        return curveOnLine + (curve - curveOnLine) * 2;
     }
 
     /// <summary>
@@ -884,11 +884,10 @@ public static partial class YMath
         float c = t3 - 2 * t2 + t;
         float d = t3 - t2;
 
-        Vector3 p = from * a +
-                    to * b +
-                    startTangent * c +
-                    endTangent * d;
-        return p;
+        return from * a +
+               to * b +
+               startTangent * c +
+               endTangent * d;
     }
 
     /// <summary>
@@ -1020,42 +1019,41 @@ public static partial class YMath
     /// </summary>
     public static Rect BoundingBox(params Vector2[] points)
     {
-        // Empty input returns a zero Rect at the origin. Despite the variable names, bottomRight
-        // holds the minimum x and y and topLeft the maximum.
+        // Empty input returns a zero Rect at the origin.
         if (points.Length > 0)
         {
-            Vector2 topLeft = points[0], 
-                    bottomRight = points[0];
+            Vector2 max = points[0], 
+                    min = points[0];
 
             foreach (var point in points)
             {
-                if (point.x < bottomRight.x)
+                if (point.x < min.x)
                 {
-                    bottomRight.x = point.x;
+                    min.x = point.x;
                 }
 
-                if (point.y < bottomRight.y)
+                if (point.y < min.y)
                 {
-                    bottomRight.y = point.y;
+                    min.y = point.y;
                 }
 
-                if (point.x > topLeft.x)
+                if (point.x > max.x)
                 {
-                    topLeft.x = point.x;
+                    max.x = point.x;
                 }
 
-                if (point.y > topLeft.y)
+                if (point.y > max.y)
                 {
-                    topLeft.y = point.y;
+                    max.y = point.y;
                 }
             }
 
             return new Rect
             {
-                xMin = bottomRight.x,   // Bottom left.
-                yMin = bottomRight.y,   // Bottom left.
-                xMax = topLeft.x,       // Top right.
-                yMax = topLeft.y        // Top right.
+                xMin = min.x,   // Bottom left.
+                yMin = min.y,   // Bottom left.
+                xMax = max.x,   // Top right.
+                yMax = max.y    // Top right.
             };
         }
 
@@ -1138,41 +1136,41 @@ public static partial class YMath
             throw new ArgumentException("Points = null or points.Count < 1.");
         }
        
-        // minX and maxX hold per-axis minimum and maximum, not whole points, so the result is the
+        // min and max hold per-axis minimum and maximum, not whole points, so the result is the
         // centre of the axis-aligned bounds, not the average of the points.
-        Vector3 minX = points[0], maxX = points[0];
+        Vector3 min = points[0], max = points[0];
 
         for (var i = 0; i < points.Count; i++)
         {
             // The else-if is sound because both start at points[0]; a value cannot be below the
             // minimum and above the maximum at once.
-            if (points[i].x < minX.x)
+            if (points[i].x < min.x)
             {
-                minX.x = points[i].x;
+                min.x = points[i].x;
             }
-            else if (points[i].x > maxX.x)
+            else if (points[i].x > max.x)
             {
-                maxX.x = points[i].x;
+                max.x = points[i].x;
             }
-            if (points[i].y < minX.y)
+            if (points[i].y < min.y)
             {
-                minX.y = points[i].y;
+                min.y = points[i].y;
             }
-            else if (points[i].y > maxX.y)
+            else if (points[i].y > max.y)
             {
-                maxX.y = points[i].y;
+                max.y = points[i].y;
             }
-            if (points[i].z < minX.z)
+            if (points[i].z < min.z)
             {
-                minX.z = points[i].z;
+                min.z = points[i].z;
             }
-            else if (points[i].z > maxX.z)
+            else if (points[i].z > max.z)
             {
-                maxX.z = points[i].z;
+                max.z = points[i].z;
             }
         }
 
-        return (maxX + minX)*.5f;
+        return (max + min)*.5f;
     }
 
     /// <summary>
