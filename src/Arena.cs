@@ -74,10 +74,10 @@ public class Arena : BaseBehavior
 
             // A kinematic body here makes trigger messages from the child colliders reach the
             // ArenaBounds script. NeverSleep keeps them reported while nothing moves.
-            var ship = ValidArenaBounds.gameObject.AddComponent<Rigidbody2D>();
-            ship.bodyType = RigidbodyType2D.Kinematic;
-            ship.collisionDetectionMode = CollisionDetectionMode2D.Continuous;
-            ship.sleepMode = RigidbodySleepMode2D.NeverSleep;
+            var body = ValidArenaBounds.gameObject.AddComponent<Rigidbody2D>();
+            body.bodyType = RigidbodyType2D.Kinematic;
+            body.collisionDetectionMode = CollisionDetectionMode2D.Continuous;
+            body.sleepMode = RigidbodySleepMode2D.NeverSleep;
 
             var validCollider = new GameObject("CircleArenaBounds").AddComponent<CircleCollider2D>();
             validCollider.radius = 15;
@@ -99,10 +99,10 @@ public class Arena : BaseBehavior
 
             // Invalid bounds get no default collider, so they eliminate nobody until colliders are
             // placed under them.
-            var ship = InvalidArenaBounds.gameObject.AddComponent<Rigidbody2D>();
-            ship.bodyType = RigidbodyType2D.Kinematic;
-            ship.collisionDetectionMode = CollisionDetectionMode2D.Continuous;
-            ship.sleepMode = RigidbodySleepMode2D.NeverSleep;
+            var body = InvalidArenaBounds.gameObject.AddComponent<Rigidbody2D>();
+            body.bodyType = RigidbodyType2D.Kinematic;
+            body.collisionDetectionMode = CollisionDetectionMode2D.Continuous;
+            body.sleepMode = RigidbodySleepMode2D.NeverSleep;
         }
 
         Players = FindObjectsOfType<PlayerController>().OrderBy(p => p.name).ToList();

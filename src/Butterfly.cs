@@ -23,7 +23,7 @@ public class Butterfly : MonoBehaviour
 	private float timeForNextCycle;
 	private float angle;
 
-	private int isMovingHash = Animator.StringToHash("IsMovingFast");
+	private int isMovingFastHash = Animator.StringToHash("IsMovingFast");
 	void Start()
 	{
 		x = Random.Range(-MaxSpeed, MaxSpeed);
@@ -79,10 +79,10 @@ public class Butterfly : MonoBehaviour
 		}
 		// Steps under 0.02 on both axes count as hovering for the animator.
 		if (x < 0.02 && x > -0.02 && y < 0.02 && y > -0.02){
-			animator.SetBool(isMovingHash,false);
+			animator.SetBool(isMovingFastHash,false);
 		}
 		else {
-			animator.SetBool(isMovingHash, true);
+			animator.SetBool(isMovingFastHash, true);
 		}
 		transform.localPosition = new Vector3(transform.localPosition.x + x, transform.localPosition.y + y, transform.localPosition.z);
 	}

@@ -148,12 +148,12 @@ public class PlayerInputSender : NetworkBehaviour
                                               (int)ActionID.vertical);
 
     // Read mouse position
-    Vector2 mouseDir = Vector2.zero;
+    Vector2 aimDirection = Vector2.zero;
     // With a gamepad, the aim direction comes from the stick. With a mouse, it is the unit vector
     // from the player to the cursor.
     if (inputPlayer.controllers.joystickCount > 0)
     {
-      mouseDir = inputDirection;
+      aimDirection = inputDirection;
     }
     else if (inputPlayer.controllers.hasMouse)
     {
@@ -162,11 +162,11 @@ public class PlayerInputSender : NetworkBehaviour
       Vector2 mousePos = inputPlayer.controllers.Mouse.screenPosition;
 
       // Calculate CDGMovement direction
-      mouseDir = Camera.main.ScreenToWorldPoint(mousePos).XY()
-                 - Player.transform.position.XY();
+      aimDirection = Camera.main.ScreenToWorldPoint(mousePos).XY()
+                     - Player.transform.position.XY();
 
       // Get unit vector CDGMovement
-      mouseDir = mouseDir.normalized;
+      aimDirection = aimDirection.normalized;
     }
 
     // Read inputs
@@ -181,7 +181,7 @@ public class PlayerInputSender : NetworkBehaviour
     // Create and return PlayerInput struct
     return new PlayerInput
     {
-      Direction = (charge || releaseCharge) ? mouseDir : inputDirection,
+      Direction = (charge || releaseCharge) ? aimDirection : inputDirection,
       Charge = charge,
       CancelCharge = cancelCharge,
       Countermove = counter,
