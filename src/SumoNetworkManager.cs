@@ -249,14 +249,9 @@ public class SumoNetworkManager : NATTraversal.NetworkManager
   {
     if (!www.isDone)
     {
-      string source = www.url;
-      // Disposed before the warning; the caller's coroutine disposes it again on every path,
-      // which does no harm.
-      www.Dispose();
-
       if (LogFilter.logWarn)
       {
-        Debug.LogWarningFormat("NATTraversal: Timed out fetching ip from {0}", source);
+        Debug.LogWarningFormat("NATTraversal: Timed out fetching ip from {0}", www.url);
       }
 
       ip = string.Empty;
